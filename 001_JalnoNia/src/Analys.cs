@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
-using Microsoft.WindowsCE.Forms;
 using System.Runtime.InteropServices;
 
 

@@ -468,7 +468,7 @@ namespace JalnoNia
         }
 
         /// <summary>
-        /// Reacts to input changes only for FEEDBACK buttons in group G_SINGLE and for LED buttons.
+        /// Reacts to input changes only for FEEDBACK buttons in group Ingen and for LED buttons.
         /// The argument is not read; conditions are read again from WB.
         /// </summary>
         private void WB_InChanged(bool[] nyIndataID)
@@ -477,7 +477,7 @@ namespace JalnoNia
             {
                 StopWatch TID = new StopWatch("Button");
                 TID.Start();
-                if (((ButtonType == BtnType.B_FEEDBACK && Group == GroupType.G_SINGLE) || ButtonType == BtnType.B_LED))
+                if (((ButtonType == BtnType.B_FEEDBACK && Group == GroupType.Ingen) || ButtonType == BtnType.B_LED))
                 {
 
                     // With no conditions the button always falls back to Img.
@@ -739,10 +739,10 @@ namespace JalnoNia
                     knapp_nedtryckt = true;
                     if (ButtonType != BtnType.B_LED)
                     {
-                        // In G_SINGLE the button just shows the pressed frame. In other groups,
+                        // In Ingen the button just shows the pressed frame. In other groups,
                         // pressing a button that shows Img releases every other button of the same
                         // group that shows Img2, which gives radio-button behaviour.
-                        if (Group == GroupType.G_SINGLE)
+                        if (Group == GroupType.Ingen)
                         {
                             if (this.Image == Bild1)
                                 this.Image = Bild1_Marked;
@@ -898,7 +898,7 @@ namespace JalnoNia
 
         /// <summary>
         /// Release handler. Stops the click sound, removes the pressed frame and resets the output
-        /// to 0. A FEEDBACK button outside G_SINGLE instead toggles: released from Img it latches
+        /// to 0. A FEEDBACK button outside Ingen instead toggles: released from Img it latches
         /// on Img2 and keeps its output, and released from Img2 it returns to Img and sends 0.
         /// </summary>
         public void MouseUpFunction()
@@ -912,7 +912,7 @@ namespace JalnoNia
                 {
                     knapp_nedtryckt = false;
 
-                    if (Group == GroupType.G_SINGLE)
+                    if (Group == GroupType.Ingen)
                     {
                         if (this.Image == Bild1_Marked)
                             this.Image = Bild1;

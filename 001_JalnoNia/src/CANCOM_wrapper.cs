@@ -153,7 +153,7 @@ namespace JalnoNia
 
 				// Running must be true before the thread starts, or the loop would exit at once.
 				Running = true;
-                if (WB.COM.Priority == E_Priority.E_DataIn)
+                if (WB.COM.Priority == PRIORITY.CAN)
                     TimeOutDataIn(1000);
                 else
 					TimeOutDataIn(0);
@@ -177,7 +177,7 @@ namespace JalnoNia
 				// The data-in timeout is set both before and after the start, so the value holds
 				// whether or not starting the bus resets it.
 				retVal = CANStart(1);
-                if (WB.COM.Priority == E_Priority.E_DataIn)
+                if (WB.COM.Priority == PRIORITY.CAN)
                     TimeOutDataIn(1000);
                 else
 					TimeOutDataIn(0);
@@ -348,7 +348,7 @@ namespace JalnoNia
 				{				
 					// An ID is read only when this side is not sending on it, unless incoming data
 					// has priority; otherwise outgoing values would be read back as incoming.
-					if(!WB.getAktivaUt(i) || WB.COM.Priority == E_Priority.E_DataIn)
+					if(!WB.getAktivaUt(i) || WB.COM.Priority == PRIORITY.CAN)
 					{
 						uint timeSinceDataIn = getTimeSinceCANdataIn(i);
 						// Time values from the driver are in milliseconds; an ID counts as fresh
@@ -408,7 +408,7 @@ namespace JalnoNia
 			{
 				for(byte i=1; i<=25; i++)
 				{
-					if(!WB.getAktivaUt(i) || WB.COM.Priority == E_Priority.E_DataIn)
+					if(!WB.getAktivaUt(i) || WB.COM.Priority == PRIORITY.CAN)
 					{
 						time = getTimeSinceCANdataIn(i);
 

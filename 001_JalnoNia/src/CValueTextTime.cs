@@ -80,7 +80,7 @@ namespace JalnoNia
                 // handlers keep this panel referenced.
                 WB.COM.InDataChanged += new EventInDataChanged(WB_InChanged);
                 WB.COM.TimeOut += new EventTimeOut(WB_TimeOut);
-                WB.COM.Online += new JalnoNia.EventOnline(WB_Online);
+                WB.COM.Online += new EventOnline(WB_Online);
             }
             catch (Exception exc)
             {

@@ -4,27 +4,6 @@ using System.Threading;
 using System.Windows.Forms;
 namespace JalnoNia
 {
-    public enum E_VictronState
-    {
-        OFF = 0,
-        LowPower = 1,
-        Fault = 2,
-        Init = 3,
-        Bulk = 4,
-        Absorb = 5,
-        Float = 6,
-        Storage = 7,
-        ReapeatedAbsorbs = 8,
-        NoCommunication = 9,
-        ExternalControl = 0xFC,
-        ResetOrPCdisconnect = 0xFF
-    };
-
-    public enum E_LED_status {LED_OFF = 0, LED_ON = 1, LED_BLINK_FASE = 2, LED_BLINK_OFF_FASE = 3};
-    public enum E_LedType {SHORE_NEGATIV = 0, SHORE = 1, MAX_NEGATIVT = 2, MAX = 3, IGNORE_AC = 4, ON = 5, BULK = 6, ABSORB = 7};
-
-    public delegate void EventVictronDataChanged();
-
     /// <summary>
     /// Talks to the inverter/charger over a serial link: every 100 ms it sends a LED-status request
     /// and a set-state frame, then parses whatever bytes have arrived. The state and limits held

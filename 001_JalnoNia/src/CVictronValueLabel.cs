@@ -39,7 +39,7 @@ namespace JalnoNia
 
                 // Going online redraws through the same path as a data change, so the label shows
                 // a current reading without waiting for new Victron data.
-                WB.COM.Online += new JalnoNia.EventOnline(COM_Online);
+                WB.COM.Online += new EventOnline(COM_Online);
 
                 // Every data change from the Victron source arrives here. While averaging is on,
                 // it is ignored by the handler below.

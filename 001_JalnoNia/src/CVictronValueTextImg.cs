@@ -135,7 +135,7 @@ namespace JalnoNia
         /// </summary>
         private void Victron_VictronDataChanged()
         {
-            if (cType == VitronSettingsType.MAXC_3A && BitValue != WB.Victron.getMaxAmp()) 
+            if (cType == VitronSettingsType.MAX_CURRENT && BitValue != WB.Victron.getMaxAmp()) 
                 BitValue = WB.Victron.getMaxAmp(); 
             if (cType == VitronSettingsType.SHORE_CURRENT && BitValue != WB.Victron.getShoreAmp()) 
                 BitValue = WB.Victron.getShoreAmp();
@@ -203,7 +203,7 @@ namespace JalnoNia
                     {
                         this.cBitValue = value;
                         
-                        if (cType == VitronSettingsType.MAXC_3A) 
+                        if (cType == VitronSettingsType.MAX_CURRENT) 
                             WB.Victron.setMaxAmp(cBitValue);
 
                         if (cType == VitronSettingsType.SHORE_CURRENT) 

@@ -78,7 +78,7 @@ namespace JalnoNia
             // "Offline" log line.
             this._ComStatus = E_ComStatus.E_Offline;
             this.OnComStatusChanged(EventArgs.Empty);
-            this.CALNORIA_CAN = new CALNORIA_wrapper(whiteboard);
+            this.CALNORIA_CAN = new CANCOM_wrapper(whiteboard);
             // comFunc captures PortName, Transfer, Priority and BaudRate as they are at
             // construction. Start copies the current values onto it again before each serial
             // start, so later edits to these fields still take effect.
@@ -882,6 +882,6 @@ namespace JalnoNia
             }
         }
 
-        public CALNORIA_wrapper CALNORIA_CAN;
+        public CANCOM_wrapper CALNORIA_CAN;
     }
 }

@@ -76,13 +76,6 @@ namespace JalnoNia
     }
 
 
-    public enum E_INCDEC
-    {
-        INC,
-        DEC
-    }
-
-
     internal enum Redskap_t
     {
         TANKVAGN,

@@ -48,7 +48,6 @@ namespace JalnoNia
 
         private bool ActivatedForTheFirstTime = true;
 
-        private TangentlåsAktiverat TA;
         #endregion
 
         #region Public variables
@@ -694,7 +693,7 @@ namespace JalnoNia
         private void ChechIfLarmPageShouldTrigger()
         {
             // Alarm pages are checked only while the link is not connected.
-            if (WB.COM.ComStatus == EComStatus.E_NotConnected)
+            if (WB.COM.ComStatus == E_ComStatus.E_Offline)
             {
                 for (int i = 0; i < 100; i++)
                 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Threading;
-using CanCom;
 using System.Xml.Serialization;
 namespace JalnoNia {
     /// <summary>

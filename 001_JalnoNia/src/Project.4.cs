@@ -1,13 +1,10 @@
 using System;
 using System.Xml;
 
-using Microsoft.WindowsCE.Forms;
 
 using System.Windows.Forms;
 using System.Drawing;
 
-using DirectX.Capture;
-using DShowNET;
 
 
 namespace JalnoNia {

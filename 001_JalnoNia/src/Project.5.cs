@@ -2,8 +2,6 @@ using System;
 using System.Xml;
 using System.Drawing;
 using JalnoNia.VideoComponent;
-using VideoTest;
-using DirectShowLib;
 using System.Windows.Forms;
 
 

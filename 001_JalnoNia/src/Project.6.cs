@@ -698,7 +698,7 @@ namespace JalnoNia
 								// CABLE and BT are the only texts written for the transfer mode.
 								// Any other mode leaves the stored value unchanged.
 								if(WB.COM.Transfer == TransferMode.TRANSFERMODE_CABLE) node1.InnerXml = "CABLE";
-								if(WB.COM.Transfer == TransferMode.TRANSFERMODE_BLUETOOTH) node1.InnerXml = "BT";
+								if(WB.COM.Transfer == TransferMode.TRANSFERMODE_BT) node1.InnerXml = "BT";
 							}
 							catch(Exception ex)
 							{

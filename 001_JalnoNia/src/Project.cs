@@ -302,7 +302,7 @@ namespace JalnoNia
 										// the 100-element array; the resulting exception is caught
 										// and reported, and WindowID stays 101 for the following
 										// elements.
-										W[WindowID-1] = new JalnoNia.Windows();
+										W[WindowID-1] = new Windows();
 										WB.GrundForm.Controls.Add( W[WindowID-1] );
 									}
 								}

@@ -1,5 +1,4 @@
 using System;
-using StatusReport;
 using System.Windows.Forms;
 using System.Drawing;
 using System.IO;

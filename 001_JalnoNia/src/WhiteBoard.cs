@@ -1,7 +1,5 @@
 namespace JalnoNia
 {
-    using DirectShowLib;
-    using Microsoft.WindowsCE.Forms;
     using System;
     using System.Collections.Generic;
     using System.IO;

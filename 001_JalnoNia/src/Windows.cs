@@ -1656,7 +1656,7 @@ namespace JalnoNia
             {
                 StopWatch sw = new StopWatch("Windows");
                 sw.Start();
-                if (WB.COM.ComStatus == ComStatus.Online)
+                if (WB.COM.ComStatus == E_ComStatus.E_Online)
                 {
                     // A positive filter time routes the check through LarmFilterTimer, so the
                     // condition must hold for that many milliseconds before ShowLarm runs. A
@@ -1859,19 +1859,19 @@ namespace JalnoNia
                     {
                         case ETriggVal.EQUALS:
                             if (WB.getInData(this.LarmID, this.LarmPort) == this.LarmValue &&
-                                WB.COM.ComStatus == ComStatus.Online) ShowLarm();
+                                WB.COM.ComStatus == E_ComStatus.E_Online) ShowLarm();
                             break;
                         case ETriggVal.GREATER_THEN:
                             if (WB.getInData(this.LarmID, this.LarmPort) > this.LarmValue &&
-                                WB.COM.ComStatus == ComStatus.Online) ShowLarm();
+                                WB.COM.ComStatus == E_ComStatus.E_Online) ShowLarm();
                             break;
                         case ETriggVal.LESS_THEN:
                             if (WB.getInData(this.LarmID, this.LarmPort) < this.LarmValue &&
-                                WB.COM.ComStatus == ComStatus.Online) ShowLarm();
+                                WB.COM.ComStatus == E_ComStatus.E_Online) ShowLarm();
                             break;
                         case ETriggVal.NOT_EQUAL_TO:
                             if (WB.getInData(this.LarmID, this.LarmPort) != this.LarmValue &&
-                                WB.COM.ComStatus == ComStatus.Online) ShowLarm();
+                                WB.COM.ComStatus == E_ComStatus.E_Online) ShowLarm();
                             break;
                     }
                 }
@@ -1892,7 +1892,7 @@ namespace JalnoNia
                 // stops it. While the condition stays true, it keeps ticking and re-runs
                 // KontrolleraLarm, which will not call ShowLarm again because LarmNivå is already
                 // true.
-                if (WB.COM.ComStatus == ComStatus.Online) this.KontrolleraLarm();
+                if (WB.COM.ComStatus == E_ComStatus.E_Online) this.KontrolleraLarm();
             }
             catch (Exception ex)
             {

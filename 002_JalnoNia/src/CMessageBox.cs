@@ -27,7 +27,7 @@ namespace JalnoNia
 			InitializeComponent();
 
 			WB = WhiteBoard.GetInstance();
-			WB.COM.InDataChanged += new JalnoNia.EventInDataChanged(this.WB_InChanged);
+			WB.COM.InDataChanged += new EventInDataChanged(this.WB_InChanged);
 			WB.COM.Online += new EventOnline(this.COM_Online);
 
 		}

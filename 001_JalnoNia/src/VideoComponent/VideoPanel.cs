@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using JalnoNia;
 using DirectX.Capture;
 
-namespace VideoComponent
+namespace JalnoNia.VideoComponent
 {
     public class VideoPanel : System.Windows.Forms.UserControl
 	{
