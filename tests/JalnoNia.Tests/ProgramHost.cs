@@ -53,7 +53,7 @@ namespace JalnoNia.Tests
             if (ini == null) { if (File.Exists(iniPath)) File.Delete(iniPath); }
             else File.WriteAllText(iniPath, ini);
             if (!keepValues)
-                foreach (string f in new[] { "Values.xml", "Values_temp.xml", "Values_backup.xml" })
+                foreach (string f in new[] { "Values.xml", "Values_temp.xml", "Values_Backup.xml" })
                     if (File.Exists(Path.Combine(ExeDir, f))) File.Delete(Path.Combine(ExeDir, f));
         }
 
