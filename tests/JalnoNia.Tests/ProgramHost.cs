@@ -28,12 +28,6 @@ namespace JalnoNia.Tests
         private readonly ManualResetEvent ready = new ManualResetEvent(false);
         private Exception startError;
 
-        static ProgramHost()
-        {
-            // The shipped layout is kept aside once, so tests that write their own can put it back.
-            if (!File.Exists(ShippedXml)) File.Copy(Path.Combine(ExeDir, "XMLToPDA.xml"), ShippedXml);
-        }
-
         /// <param name="xml">Layout to run; null runs the shipped XMLToPDA.xml.</param>
         /// <param name="ini">Ini.xml to write; null removes it, so the program makes a new one.</param>
         public static ProgramHost Start(string xml = null, string ini = null, bool keepValues = false)

@@ -1,0 +1,18 @@
+#!/bin/sh
+# Runs a command with the host stand-ins of stubs/ in place.
+#   usage: stubs/with-stubs.sh EXE_DIR COMMAND [ARGS...]
+# EXE_DIR is the folder the build wrote the exe and the native stand-ins to.
+# - a virtual X display (xvfb-run) with matchbox-window-manager: without a window manager the
+#   form is never activated, so the start page would not open;
+# - MONO_IOMAP=all: the code joins paths with backslashes;
+# - LD_PRELOAD of winpaths.so (backslash paths for image files) and ptyshim.so (serial ports
+#   on a pseudo-terminal).
+set -e
+STUBS_EXE_DIR=$(cd "$1" && pwd)
+shift
+export STUBS_EXE_DIR
+export MONO_IOMAP=all
+exec xvfb-run -a -s '-screen 0 800x600x24' sh -c '
+matchbox-window-manager >/dev/null 2>&1 &
+export LD_PRELOAD="$STUBS_EXE_DIR/winpaths.so $STUBS_EXE_DIR/ptyshim.so"
+"$@"' sh "$@"
