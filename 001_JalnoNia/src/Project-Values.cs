@@ -57,7 +57,7 @@ namespace JalnoNia
                     {
 
                         //loopar alla contrls i formuläret
-                        for (int i = 1; i < 32; i++)
+                        for (int i = 1; i < 33; i++)
                         {
                             /*----------------------------------------------RemoteValueTextImg---------------------------------------------*/
                             //sparar RemoteValueTextImg
