@@ -1,0 +1,25 @@
+#!/usr/bin/env python3
+"""Writes the blank placeholder images that the value controls of XMLToPDA.xml (windows 10-14) load.
+Plain one-colour RGB PNGs (24-bit, so Graphics.FromImage can draw a gauge needle on them)."""
+import os, struct, zlib
+
+def png(path, w, h, rgb):
+    raw = b"".join(b"\x00" + bytes(rgb) * w for _ in range(h))
+    def chunk(t, d):
+        return struct.pack(">I", len(d)) + t + d + struct.pack(">I", zlib.crc32(t + d) & 0xffffffff)
+    with open(path, "wb") as f:
+        f.write(b"\x89PNG\r\n\x1a\n" + chunk(b"IHDR", struct.pack(">IIBBBBB", w, h, 8, 2, 0, 0, 0))
+                + chunk(b"IDAT", zlib.compress(raw)) + chunk(b"IEND", b""))
+
+here = os.path.dirname(os.path.abspath(__file__))
+for name, w, h, rgb in [
+    ("vc_dec.png", 30, 30, (200, 200, 200)),        # ValueTextImage/RemoteValueText/ValueTextTimeMode minus
+    ("vc_inc.png", 30, 30, (170, 170, 170)),        # ... plus
+    ("vc_bar.png", 200, 30, (0, 160, 0)),           # BarGraph bar
+    ("vc_gauge1.png", 150, 150, (255, 255, 255)),   # Gauge background
+    ("vc_gauge2.png", 150, 150, (255, 120, 120)),   # Gauge background in alarm
+    ("vc_needle.png", 4, 60, (0, 0, 0)),            # Gauge needle (the needle is drawn as a line)
+    ("vc_joy.png", 150, 150, (220, 220, 240)),      # JoyStick background
+    ("vc_cursor.png", 20, 20, (200, 0, 0)),         # JoyStick marker
+]:
+    png(os.path.join(here, name), w, h, rgb)
