@@ -145,7 +145,8 @@ namespace JalnoNia.Tests
                 Feed(host, 10, 4, 0);
                 host.Invoke(() => Assert.Equal(0, right.Width));
 
-                // Under Mono the gauge's own new Bitmap(AppPath + "\\" + name) fails (see README), so the
+                // Under Mono the gauge's own new Bitmap(AppPath + "\\" + name) fails (libgdiplus gets the
+                // backslash path unmapped by MONO_IOMAP), so the
                 // two backgrounds are handed to it here, loaded from the same placeholder files.
                 host.Invoke(() =>
                 {
@@ -280,6 +281,38 @@ namespace JalnoNia.Tests
                 host.Invoke(() => ProgramHost.Call(t2, "cDec1_Click", t2, EventArgs.Empty));
                 Assert.Equal(m(now - 8), host.Invoke(() => t2.BitValue1));
                 Assert.True(ProgramHost.WaitFor(() => host.WB.getUtData(12, 4) == 1, 3000));
+            }
+        }
+
+        [Fact]
+        public void DecimalStepCodesAndBitRangesFollowTheStepAndTheOrderOfTheElements()
+        {
+            Func<int, string, string, string> vti = (nr, before, step) =>
+                "<ValueTextImage><VTNr>" + nr + "</VTNr>" + before + "<ValueMin>2</ValueMin><ValueMax>10</ValueMax><NedtrycktID>13</NedtrycktID><NedtrycktPort>" + nr + "</NedtrycktPort>" +
+                "<StepID>14</StepID><StepPort>" + nr + "</StepPort>" + (before == "" ? "<Decimal>Ja</Decimal>" : "") + "<DecimalStep>" + step + "</DecimalStep></ValueTextImage>";
+            string xml = Layout(vti(1, "", "0.1") + vti(2, "", "0.2") + vti(3, "", "0.3") +
+                                // DecimalStep before Decimal is ignored: plain steps over BitMin..BitMax.
+                                vti(4, "<BitMin>0</BitMin><BitMax>50</BitMax>", "0.1").Replace("</DecimalStep>", "</DecimalStep><Decimal>Ja</Decimal>") +
+                                "<RemoteValueText><RVTNr>1</RVTNr><BitMin>0</BitMin><BitMax>3</BitMax><ValueMin>0</ValueMin><ValueMax>3</ValueMax><NedtrycktID>13</NedtrycktID><NedtrycktPort>8</NedtrycktPort>" +
+                                "<BitStart>3</BitStart><Step>1</Step><Overflow>-1</Overflow><RemoteINC_ID>10</RemoteINC_ID><RemoteINC_Port>8</RemoteINC_Port><RemoteINC_TriggVal>LESS_THEN</RemoteINC_TriggVal><RemoteINC_TriggValue>1</RemoteINC_TriggValue>" +
+                                "<RemoteDEC_ID>0</RemoteDEC_ID><RemoteDEC_Port>0</RemoteDEC_Port><RemoteDEC_TriggValue>0</RemoteDEC_TriggValue></RemoteValueText>");
+            using (ProgramHost host = ProgramHost.Start(xml))
+            {
+                Func<int, CValueTextImg> v = nr => (CValueTextImg)Ctl(host, "VTImg", nr);
+                Assert.Equal(1, host.WB.getUtData(14, 1));
+                Assert.Equal(new[] { 20, 100 }, host.Invoke(() => new[] { v(1).BitMin, v(1).BitMax }));   // x10
+                Assert.Equal(2, host.WB.getUtData(14, 2));
+                Assert.Equal(new[] { 10, 50 }, host.Invoke(() => new[] { v(2).BitMin, v(2).BitMax }));    // x5
+                Assert.Equal(0, host.WB.getUtData(14, 3));                                                // unknown step: no code
+                Assert.Equal(0, host.Invoke(() => v(3).BitMax));                                         // and no range
+                Assert.Equal(0, host.WB.getUtData(14, 4));
+                Assert.Equal(new[] { 0, 50 }, host.Invoke(() => new[] { v(4).BitMin, v(4).BitMax }));
+                host.Invoke(() => ProgramHost.Call(v(4), "cInc_Click", v(4), EventArgs.Empty));
+                Assert.Equal(1, host.WB.getUtData(13, 4));
+
+                // Overflow: stepping past BitMax wraps to BitMin (LESS_THEN 1 holds for the input 0).
+                Feed(host, 10, 8, 0);
+                Assert.True(ProgramHost.WaitFor(() => host.WB.getUtData(13, 8) < 3, 2000));
             }
         }
     }
