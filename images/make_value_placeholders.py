@@ -1,14 +1,14 @@
 #!/usr/bin/env python3
 """Writes the blank placeholder images that the value controls of XMLToPDA.xml (windows 10-14) load.
-Plain one-colour RGB PNGs (24-bit, so Graphics.FromImage can draw a gauge needle on them)."""
+Plain one-colour RGBA PNGs (libgdiplus under Mono draws no RGB-only PNG)."""
 import os, struct, zlib
 
 def png(path, w, h, rgb):
-    raw = b"".join(b"\x00" + bytes(rgb) * w for _ in range(h))
+    raw = b"".join(b"\x00" + bytes(rgb + (255,)) * w for _ in range(h))
     def chunk(t, d):
         return struct.pack(">I", len(d)) + t + d + struct.pack(">I", zlib.crc32(t + d) & 0xffffffff)
     with open(path, "wb") as f:
-        f.write(b"\x89PNG\r\n\x1a\n" + chunk(b"IHDR", struct.pack(">IIBBBBB", w, h, 8, 2, 0, 0, 0))
+        f.write(b"\x89PNG\r\n\x1a\n" + chunk(b"IHDR", struct.pack(">IIBBBBB", w, h, 8, 6, 0, 0, 0))
                 + chunk(b"IDAT", zlib.compress(raw)) + chunk(b"IEND", b""))
 
 here = os.path.dirname(os.path.abspath(__file__))
