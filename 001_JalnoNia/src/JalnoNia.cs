@@ -14,6 +14,7 @@ namespace JalnoNia
     /// writes them by position; reordering or adding fields changes Marshal.SizeOf and breaks the
     /// size check in StartChargeDetecting.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
     public class SYSTEM_POWER_STATUS_EX2
     {
         public byte ACLineStatus;

@@ -32,6 +32,9 @@ namespace JalnoNia.Tests
         {
             // The shipped layout is kept aside once, so tests that write their own can put it back.
             if (!File.Exists(ShippedXml)) File.Copy(Path.Combine(ExeDir, "XMLToPDA.xml"), ShippedXml);
+            // No sound card here: ALSA's default device is the null sink in stubs/asoundrc (beside the exe).
+            if (Environment.GetEnvironmentVariable("ALSA_CONFIG_PATH") == null)
+                Environment.SetEnvironmentVariable("ALSA_CONFIG_PATH", Path.Combine(ExeDir, "asoundrc"));
         }
 
         /// <param name="xml">Layout to run; null runs the shipped XMLToPDA.xml.</param>
