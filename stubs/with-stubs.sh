@@ -5,6 +5,8 @@
 # - a virtual X display (xvfb-run) with matchbox-window-manager: without a window manager the
 #   form is never activated, so the start page would not open;
 # - MONO_IOMAP=all: the code joins paths with backslashes;
+# - ALSA_CONFIG_PATH=asoundrc (beside the exe): no sound card here, ALSA's default device is a
+#   null sink, so the program's sounds play silently;
 # - LD_PRELOAD of winpaths.so (backslash paths for image files) and ptyshim.so (serial ports
 #   on a pseudo-terminal).
 set -e
@@ -12,6 +14,7 @@ STUBS_EXE_DIR=$(cd "$1" && pwd)
 shift
 export STUBS_EXE_DIR
 export MONO_IOMAP=all
+export ALSA_CONFIG_PATH="$STUBS_EXE_DIR/asoundrc"
 exec xvfb-run -a -s '-screen 0 800x600x24' sh -c '
 matchbox-window-manager >/dev/null 2>&1 &
 export LD_PRELOAD="$STUBS_EXE_DIR/winpaths.so $STUBS_EXE_DIR/ptyshim.so"
