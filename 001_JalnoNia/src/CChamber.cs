@@ -161,12 +161,12 @@ namespace JalnoNia
                     // MouseDown is swapped back to its unmarked file.
                     if (Image == img_aktiv_Marked)
                     {
-                        System.Drawing.Bitmap b = new System.Drawing.Bitmap(AppPath + "\\" + img_aktiv);
+                        System.Drawing.Bitmap b = new System.Drawing.Bitmap(System.IO.Path.Combine(AppPath, img_aktiv));
                         Image = b;
                     }
                     else if (Image == img_inaktiv_Marked)
                     {
-                        System.Drawing.Bitmap b = new System.Drawing.Bitmap(AppPath + "\\" + img_inaktiv);
+                        System.Drawing.Bitmap b = new System.Drawing.Bitmap(System.IO.Path.Combine(AppPath, img_inaktiv));
                         Image = b;
                     }
                     this.Refresh();
@@ -433,7 +433,7 @@ namespace JalnoNia
                 {
                     img_aktiv = mess;
                     
-                    System.Drawing.Bitmap OriginalImg = new System.Drawing.Bitmap(AppPath + "\\" + img_aktiv);
+                    System.Drawing.Bitmap OriginalImg = new System.Drawing.Bitmap(System.IO.Path.Combine(AppPath, img_aktiv));
                     // The clone gets an 8-pixel blue border and is shown while the button is
                     // pressed; the original file is reloaded on release.
                     img_aktiv_Marked = (System.Drawing.Bitmap)OriginalImg.Clone();
@@ -478,7 +478,7 @@ namespace JalnoNia
                 {
                     img_inaktiv = mess;
 
-                    System.Drawing.Bitmap OriginalImg = new System.Drawing.Bitmap(AppPath + "\\" + img_inaktiv);
+                    System.Drawing.Bitmap OriginalImg = new System.Drawing.Bitmap(System.IO.Path.Combine(AppPath, img_inaktiv));
                     img_inaktiv_Marked = (System.Drawing.Bitmap)OriginalImg.Clone();
                     System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Blue, 8);
                     System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(img_inaktiv_Marked);
@@ -527,7 +527,7 @@ namespace JalnoNia
 
                 if (WB.FileExists(AppPath + "\\" + img))
                 {
-                    System.Drawing.Bitmap b = new System.Drawing.Bitmap(AppPath + "\\" + img);
+                    System.Drawing.Bitmap b = new System.Drawing.Bitmap(System.IO.Path.Combine(AppPath, img));
                     Image = b;
                     this.Refresh();
                 }

@@ -564,7 +564,7 @@ namespace JalnoNia
                     // previous one in use and only shows a message.
                     if (WB.FileExists(directoryName + "\\" + value))
                     {
-                        cStartImage = new Bitmap(directoryName + "\\" + value);
+                        cStartImage = new Bitmap(System.IO.Path.Combine(directoryName, value));
                         cStartImageStr = value;
                     }
                     else
@@ -597,7 +597,7 @@ namespace JalnoNia
                     String directoryName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
                     if (WB.FileExists(directoryName + "\\" + value))
                     {
-                        cStopImage = new Bitmap(directoryName + "\\" + value);
+                        cStopImage = new Bitmap(System.IO.Path.Combine(directoryName, value));
                         cStopImageStr = value;
                     }
                     else

@@ -345,7 +345,7 @@ namespace JalnoNia
 					if (WB.FileExists(myPath+"\\"+value))
 					{
 						this.cImgStr = value;
-						this.cResetImg.Image = new Bitmap(myPath +"\\"+ value);
+						this.cResetImg.Image = new Bitmap(System.IO.Path.Combine(myPath, value));
 						// Handlers are added on each successful assignment, so setting ImgStr
 						// twice doubles tap and reset handling.
 						this.cResetImg.MouseDown+=new MouseEventHandler(cResetImg_MouseDown);

@@ -448,7 +448,7 @@ namespace JalnoNia
                     if (WB.FileExists(App_Path + "\\" + value) == true)
                     {
                         cImgStr = value;
-                        cResetImg.Image = new Bitmap(App_Path + "\\" + value);
+                        cResetImg.Image = new Bitmap(System.IO.Path.Combine(App_Path, value));
                         ValueCountReset_Resize(this, new EventArgs());
                     }
                     else

@@ -751,7 +751,7 @@ namespace JalnoNia
           if (WB.FileExists(path + "\\" + value))
           {
             cImgStr = value;
-            cResetImg.Image = new Bitmap(path + "\\" + value);
+            cResetImg.Image = new Bitmap(Path.Combine(path, value));
             ValueCountReset_Resize(this, EventArgs.Empty);
           }
           else
