@@ -563,7 +563,7 @@ namespace JalnoNia
 										// the loop stops on the first match, so when codes repeat,
 										// the earliest entry's message text is shown.
 										while(getWindow(winId).getComboBox(componentId).code[a] != WB.Product_Chosen_A)
-											if(a >= 256) break; else a++;
+											if(a >= 255) break; else a++;
 										// The text is replaced only when a match was found, so a
 										// product missing from the list leaves the combo box text
 										// as it was.
@@ -575,7 +575,7 @@ namespace JalnoNia
 										// Same search as for TypeA, but matched against the
 										// product chosen for TypeB chambers.
 										while(getWindow(winId).getComboBox(componentId).code[a] != WB.Product_Chosen_B)
-											if(a >= 256) break; else a++;
+											if(a >= 255) break; else a++;
 										if(getWindow(winId).getComboBox(componentId).code[a] == WB.Product_Chosen_B)
 											getWindow(winId).getComboBox(componentId).Text = getWindow(winId).getComboBox(componentId).messageText[a];
 									}

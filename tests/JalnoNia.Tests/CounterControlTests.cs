@@ -293,11 +293,11 @@ namespace JalnoNia.Tests
         }
 
         private const string Products =
-            "<ComboBox><Nr>1</Nr><Name>ProductB</Name><Type>TypeB</Type><Maker>Maker1</Maker><UtdataID>21</UtdataID><UtdataPort>5</UtdataPort>"
+            "<ComboBox><Nr>2</Nr><Name>ProductB</Name><Type>TypeB</Type><Maker>Maker1</Maker><UtdataID>21</UtdataID><UtdataPort>5</UtdataPort>"
             + "<Options><Option>W1</Option><Option>B2</Option><Option>O3</Option></Options>"
             + "<Messages><Message>Wheat</Message><Message>Barley</Message><Message>Oats</Message></Messages>"
             + "<X>10</X><Y>70</Y><Width>140</Width><Height>30</Height></ComboBox>"
-            + "<ComboBox><Nr>2</Nr><Name>ProductA</Name><Type>TypeA</Type><Maker>Maker1</Maker><UtdataID>21</UtdataID><UtdataPort>6</UtdataPort>"
+            + "<ComboBox><Nr>1</Nr><Name>ProductA</Name><Type>TypeA</Type><Maker>Maker1</Maker><UtdataID>21</UtdataID><UtdataPort>6</UtdataPort>"
             + "<Options><Option>W1</Option><Option>B2</Option><Option>O3</Option></Options>"
             + "<Messages><Message>Wheat</Message><Message>Barley</Message><Message>Oats</Message></Messages>"
             + "<X>170</X><Y>70</Y><Width>140</Width><Height>30</Height></ComboBox>"
@@ -318,8 +318,8 @@ namespace JalnoNia.Tests
             using (ProgramHost host = ProgramHost.Start(xml))
             {
                 Windows w = host.Invoke(() => host.WB.P.getWindow(16));
-                CComboBox boxB = host.Invoke(() => w.getComboBox(1));
-                CComboBox boxA = host.Invoke(() => w.getComboBox(2));
+                CComboBox boxA = host.Invoke(() => w.getComboBox(1));
+                CComboBox boxB = host.Invoke(() => w.getComboBox(2));
                 CChamber fillB = host.Invoke(() => w.getChamber(1));
                 CChamber chamberA = host.Invoke(() => w.getChamber(2));
                 CChamberText text = host.Invoke(() => w.getChamberText(1));
@@ -356,21 +356,22 @@ namespace JalnoNia.Tests
                 });
             }
 
-            // At start the stored choices come back to the boxes, chambers and chamber texts.
+            // At start the stored choice comes back to its box, the chambers and the chamber text,
+            // also when the box before it (type A) has no stored choice.
             ProgramHost.WriteFiles(xml, null, false);
             File.WriteAllText(Path.Combine(ProgramHost.ExeDir, "Values.xml"),
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?><Root><Chamber123><Product_Chosen_A>O3</Product_Chosen_A>"
-                + "<Product_Chosen_B>W1</Product_Chosen_B><Chamber1>O3</Chamber1></Chamber123></Root>");
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><Root><Chamber123><Product_Chosen_A></Product_Chosen_A>"
+                + "<Product_Chosen_B>O3</Product_Chosen_B><Chamber1>O3</Chamber1></Chamber123></Root>");
             using (ProgramHost host = ProgramHost.Start(xml, null, true))
             {
                 host.Invoke(() =>
                 {
                     Windows w = host.WB.P.getWindow(16);
-                    Assert.Equal("Wheat", w.getComboBox(1).Text);
+                    Assert.Equal("", w.getComboBox(1).Text);
                     Assert.Equal("Oats", w.getComboBox(2).Text);
                     Assert.True(w.getChamber(1).getAktiv());
                     Assert.Equal("O3", w.getChamber(2).getProduct());
-                    Assert.True(w.getChamber(2).getAktiv());
+                    Assert.False(w.getChamber(2).getAktiv());
                     Assert.Equal("O3", w.getChamberText(1).Text);
                 });
             }
