@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Writes the blank placeholder images that the value controls of XMLToPDA.xml (windows 10-14) load.
+"""Writes the blank placeholder images that the controls of the shipped XMLToPDA.xml load.
 Plain one-colour RGBA PNGs (libgdiplus under Mono draws no RGB-only PNG)."""
 import os, struct, zlib
 
@@ -13,6 +13,12 @@ def png(path, w, h, rgb):
 
 here = os.path.dirname(os.path.abspath(__file__))
 for name, w, h, rgb in [
+    ("button.png", 100, 40, (192, 192, 192)),       # buttons
+    ("reset.png", 40, 40, (200, 200, 200)),         # ValueCountReset/ValueTextTime reset
+    ("chamber_off.png", 80, 80, (160, 160, 160)),   # Chamber
+    ("chamber_on.png", 80, 80, (120, 220, 120)),    # Chamber chosen
+    ("log_start.png", 80, 60, (180, 230, 180)),     # IntervalLog
+    ("log_stop.png", 80, 60, (230, 180, 180)),      # IntervalLog running
     ("vc_dec.png", 30, 30, (200, 200, 200)),        # ValueTextImage/RemoteValueText/ValueTextTimeMode minus
     ("vc_inc.png", 30, 30, (170, 170, 170)),        # ... plus
     ("vc_bar.png", 200, 30, (0, 160, 0)),           # BarGraph bar
