@@ -33,8 +33,9 @@ namespace JalnoNia
         private SerialPort Port;
         private List<byte> Received = new List<byte>();
         private object settingsLock = new object();
-        private List<CValueTextImgSettings> SettingsToSend = new List<CValueTextImgSettings>();
-        private List<CValueTextImgSettings> SettingsToAsk = new List<CValueTextImgSettings>();
+        private bool PasskeySent;
+        private Dictionary<byte, sbyte[]> SettingsToSend = new Dictionary<byte, sbyte[]>();
+        private List<byte> SettingsToAsk = new List<byte>();
         private Dictionary<byte, CValueTextImgSettings> AskedSettings = new Dictionary<byte, CValueTextImgSettings>();
 
         public ComFunc(WhiteBoard whiteboard, Com com, string portName, TransferMode transfer, PRIORITY priority, int baudRate)
@@ -48,30 +49,37 @@ namespace JalnoNia
         }
 
         /// <summary>
-        /// The block of this settings page is written to the card on the next pass.
+        /// Set on the GUI thread: the block id and Value1..8 of this settings page are copied here
+        /// and written to the card on the next pass (a later copy of the same block replaces it).
         /// </summary>
         public CValueTextImgSettings SendValueTextSettingDataToCard
         {
             set
             {
+                if (value == null) return;
+                sbyte[] values = new sbyte[] { value.Value1, value.Value2, value.Value3, value.Value4,
+                                               value.Value5, value.Value6, value.Value7, value.Value8 };
                 lock (settingsLock)
                 {
-                    if (value != null && !SettingsToSend.Contains(value)) SettingsToSend.Add(value);
+                    SettingsToSend[(byte)(value.NedtrycktID + 100)] = values;
                 }
             }
         }
 
         /// <summary>
-        /// The card is asked for the block of this settings page on the next pass; its answer goes
-        /// to the page's UpdateValues.
+        /// Set on the GUI thread: the card is asked for the block of this settings page on the next
+        /// pass; its answer goes to the page's UpdateValues.
         /// </summary>
         public CValueTextImgSettings TriggaUppdateringAvValueTextSettingData
         {
             set
             {
+                if (value == null) return;
+                byte id = (byte)(value.NedtrycktID + 100);
                 lock (settingsLock)
                 {
-                    if (value != null && !SettingsToAsk.Contains(value)) SettingsToAsk.Add(value);
+                    AskedSettings[id] = value;
+                    if (!SettingsToAsk.Contains(id)) SettingsToAsk.Add(id);
                 }
             }
         }
@@ -100,15 +108,19 @@ namespace JalnoNia
                 Port.ReadTimeout = 50;
                 Port.WriteTimeout = 500;
                 Port.Open();
-                SendFrame(CMD_PASSKEY, 0, new byte[] { (byte)(WB.OutPasskey & 0xFF), (byte)(WB.OutPasskey >> 8), 0, 0, 0, 0, 0, 0 });
+                PasskeySent = false;
                 while (Running)
                 {
                     COM.WatchDog.COM_IS_ALIVE();
                     ReadFrames();
-                    // With StopSendWhenChargerDisconneced nothing is sent while the charger is out.
+                    // With StopSendWhenChargerDisconneced nothing is sent while the charger is out;
+                    // the passkey goes with the first pass that may send.
                     bool maySend = !(COM.StopSendWhenChargerDisconneced && !COM.isChargerConnected);
                     if (Running && maySend)
                     {
+                        if (!PasskeySent)
+                            SendFrame(CMD_PASSKEY, 0, new byte[] { (byte)(WB.OutPasskey & 0xFF), (byte)(WB.OutPasskey >> 8), 0, 0, 0, 0, 0, 0 });
+                        PasskeySent = true;
                         for (byte i = 1; i <= 25; i++)
                             if (WB.getAktivaUt(i))
                             {
@@ -215,22 +227,23 @@ namespace JalnoNia
 
         private void SendPendingSettings()
         {
-            CValueTextImgSettings[] toSend, toAsk;
+            KeyValuePair<byte, sbyte[]>[] toSend;
+            byte[] toAsk;
             lock (settingsLock)
             {
-                toSend = SettingsToSend.ToArray();
+                toSend = new List<KeyValuePair<byte, sbyte[]>>(SettingsToSend).ToArray();
                 SettingsToSend.Clear();
                 toAsk = SettingsToAsk.ToArray();
                 SettingsToAsk.Clear();
-                foreach (CValueTextImgSettings page in toAsk)
-                    AskedSettings[(byte)(page.NedtrycktID + 100)] = page;
             }
-            foreach (CValueTextImgSettings page in toSend)
-                SendFrame(CMD_SETTINGS, (byte)(page.NedtrycktID + 100), new byte[] {
-                    (byte)page.Value1, (byte)page.Value2, (byte)page.Value3, (byte)page.Value4,
-                    (byte)page.Value5, (byte)page.Value6, (byte)page.Value7, (byte)page.Value8 });
-            foreach (CValueTextImgSettings page in toAsk)
-                SendFrame(CMD_READ_SETTINGS, (byte)(page.NedtrycktID + 100), new byte[8]);
+            foreach (KeyValuePair<byte, sbyte[]> block in toSend)
+            {
+                byte[] data = new byte[8];
+                for (int i = 0; i < 8; i++) data[i] = (byte)block.Value[i];
+                SendFrame(CMD_SETTINGS, block.Key, data);
+            }
+            foreach (byte id in toAsk)
+                SendFrame(CMD_READ_SETTINGS, id, new byte[8]);
         }
 
         public static byte[] MakeFrame(byte command, byte id, byte[] data)
