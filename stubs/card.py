@@ -21,6 +21,7 @@ Every frame the panel sends is printed on a line: "D 3 : 0 200 0 0 0 0 0 0", "P 
   S ID V1 .. V8        set a settings block (e.g. "S 105 1 2 3 4 5 6 7 8")
   P N                  set the card's passkey
   off / on             stop / resume sending node values (a silent card)
+  x HEX                send these raw bytes as they are (e.g. a broken frame)
 Every node that has been set is sent at least once a second. "READY" is printed when the
 links are up.
 """
@@ -189,6 +190,8 @@ def command(line):
             if sending[0]:
                 for i in sorted(nodes):
                     send_node(i)
+        elif w[0] == "x" and len(w) == 2:
+            send_all(bytes.fromhex(w[1]))
         elif w[0].upper() == "P" and len(w) == 2:
             with lock:
                 passkey[0] = int(w[1]) & 0xFFFF
