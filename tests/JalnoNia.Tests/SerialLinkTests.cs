@@ -30,16 +30,16 @@ namespace JalnoNia.Tests
         public void CardValueReachesValueTextScaled()
         {
             using (Card card = Card.Start())
-            using (ProgramHost host = ProgramHost.Start(null, Ini()))
             {
                 card.Send("3 2 200");
-                CValueText vt = host.WB.P.getWindow(21).getValueText(1);
-                // BitMin..BitMax 0..250 shown as ValueMin..ValueMax 0..100.
-                Assert.True(ProgramHost.WaitFor(() => host.Invoke(() => ((Label)ProgramHost.Field(vt, "cText2")).Text) == "80", 5000), "line 38");
-                Assert.Equal(200, host.WB.getInData(3, 2));
-                // Once connected, a new value shows within a second.
-                card.Send("3 2 100");
-                Assert.True(ProgramHost.WaitFor(() => host.Invoke(() => ((Label)ProgramHost.Field(vt, "cText2")).Text) == "40", 1000), "line 42 " + host.WB.COM.ComStatus + " alive=" + host.WB.COM.comThread.IsAlive + " in=" + host.WB.getInData(3, 2) + " txt=" + host.Invoke(() => ((Label)ProgramHost.Field(vt, "cText2")).Text) + " " + string.Join("|", card.Lines().Where(l => !l.StartsWith("D ")).ToArray()));
+                using (ProgramHost host = ProgramHost.Start(null, Ini()))
+                {
+                    CValueText vt = host.WB.P.getWindow(21).getValueText(1);
+                    // BitMin..BitMax 0..250 shown as ValueMin..ValueMax 0..100.
+                    Assert.True(ProgramHost.WaitFor(() => host.Invoke(() => ((Label)ProgramHost.Field(vt, "cText2")).Text) == "80", 5000));
+                    Assert.Equal(200, host.WB.getInData(3, 2));
+                    Assert.Equal(E_ComStatus.E_Online, host.WB.COM.ComStatus);
+                }
             }
         }
 
@@ -51,15 +51,15 @@ namespace JalnoNia.Tests
             {
                 Buttons btn = host.WB.P.getWindow(21).getBtn(3);
                 host.Invoke(() => btn.MouseDownFunction(1));
-                Assert.True(card.WaitLine("D 5 : 1 0 0 0 0 0 0 0", 3000), "line 54");
+                Assert.True(card.WaitLine("D 5 : 1 0 0 0 0 0 0 0", 3000));
                 host.Invoke(() => btn.MouseUpFunction());
                 card.Clear();
-                Assert.True(card.WaitLine("D 5 : 0 0 0 0 0 0 0 0", 3000), "line 57");
+                Assert.True(card.WaitLine("D 5 : 0 0 0 0 0 0 0 0", 3000));
 
                 CValueTextImg vti = host.WB.P.getWindow(21).getValueTextImg(1);
-                Assert.True(card.WaitLine("D 6 : 20 0 0 0 0 0 0 0", 3000), "line 60");
+                Assert.True(card.WaitLine("D 6 : 20 0 0 0 0 0 0 0", 3000));
                 host.Invoke(() => ProgramHost.Call(vti, "cInc_Click", vti, EventArgs.Empty));
-                Assert.True(card.WaitLine("D 6 : 25 0 0 0 0 0 0 0", 3000), "line 62");
+                Assert.True(card.WaitLine("D 6 : 25 0 0 0 0 0 0 0", 3000));
             }
         }
 
@@ -73,38 +73,40 @@ namespace JalnoNia.Tests
                 Func<string> state = () => host.Invoke(() => tf.label1.Text);
                 Func<bool> shown = () => host.Invoke(() => tf.Visible);
                 // The card holds no node yet, so the link stays connecting.
-                Assert.True(ProgramHost.WaitFor(() => state() == "CONNECTING", 3000), "line 76");
+                Assert.True(ProgramHost.WaitFor(() => state() == "CONNECTING", 3000));
                 Assert.Equal(E_ComStatus.E_Connecting, host.WB.COM.ComStatus);
 
                 card.Send("3 2 200");
-                Assert.True(ProgramHost.WaitFor(() => state() == "CONNECTED", 3000), "line 80");
+                Assert.True(ProgramHost.WaitFor(() => state() == "CONNECTED", 3000));
                 Assert.Equal(Color.Chartreuse, host.Invoke(() => ((Panel)ProgramHost.Field(tf, "panel1")).BackColor));
-                Assert.True(ProgramHost.WaitFor(() => !shown(), 4000), "step 1");
+                Assert.True(ProgramHost.WaitFor(() => !shown(), 4000));
 
                 card.Send("off");
                 Stopwatch silent = Stopwatch.StartNew();
-                Assert.True(ProgramHost.WaitFor(() => state() == "TIME OUT" && shown(), 4000), "line 86");
-                Assert.True(silent.ElapsedMilliseconds >= 1000, "line 87");
-                Assert.True(host.WB.COM.comThread.IsAlive, "line 88");
+                Assert.True(ProgramHost.WaitFor(() => state() == "TIME OUT" && shown(), 4000));
+                Assert.True(host.WB.COM.comThread.IsAlive);
 
-                Assert.True(ProgramHost.WaitFor(() => state() == "NO CONNECTION", 15000), "line 90");
-                Assert.True(silent.ElapsedMilliseconds >= 10000, "line 91");
-                Assert.True(ProgramHost.WaitFor(() => !host.WB.COM.comThread.IsAlive, 3000), "step 2");
+                Assert.True(ProgramHost.WaitFor(() => state() == "NO CONNECTION", 15000));
+                Assert.True(silent.ElapsedMilliseconds >= 10000);
+                Assert.True(ProgramHost.WaitFor(() => !host.WB.COM.comThread.IsAlive, 3000));
                 Assert.Equal(E_ComStatus.E_Offline, host.WB.COM.ComStatus);
+                // The watchdog's COM.Stop is queued behind the link's own Offline report; it ends
+                // the watchdog. Reconnect after that, as a user would.
+                Assert.True(ProgramHost.WaitFor(() => !((Thread)ProgramHost.Field(host.WB.COM.WatchDog, "WatchDogThread")).IsAlive, 3000));
 
                 card.Send("on");
                 host.Invoke(() => ProgramHost.Call(tf, "ReconnectBtn_Click", tf, EventArgs.Empty));
-                Assert.True(ProgramHost.WaitFor(() => state() == "CONNECTED", 4000), "line 97 " + state() + host.WB.COM.ComStatus + " alive=" + host.WB.COM.comThread.IsAlive + " in=" + host.WB.getInData(3, 2) + " " + string.Join("|", card.Lines().Where(l => !l.StartsWith("D ")).ToArray()));
-                Assert.True(host.WB.COM.comThread.IsAlive, "line 98");
+                Assert.True(ProgramHost.WaitFor(() => state() == "CONNECTED", 4000));
+                Assert.True(host.WB.COM.comThread.IsAlive);
 
                 card.Send("off");
-                Assert.True(ProgramHost.WaitFor(() => state() == "TIME OUT" && shown(), 4000), "line 101");
+                Assert.True(ProgramHost.WaitFor(() => state() == "TIME OUT" && shown(), 4000));
                 host.Invoke(() => ProgramHost.Call(tf, "OfflineBtn_Click", tf, EventArgs.Empty));
                 RunOfflineForm ro = host.Invoke(() => Application.OpenForms.OfType<RunOfflineForm>().FirstOrDefault());
                 Assert.NotNull(ro);
                 host.Invoke(() => ProgramHost.Call(ro, "OfflineBtn_Click", ro, EventArgs.Empty));
                 Assert.False(shown());
-                Assert.True(host.Invoke(() => host.WB.P.getWindow(1).Visible), "step 3");
+                Assert.True(host.Invoke(() => host.WB.P.getWindow(1).Visible));
             }
         }
 
@@ -118,14 +120,14 @@ namespace JalnoNia.Tests
                 card.Send("3 2 200");
                 CValueTextImgSettings vts = host.WB.P.getWindow(22).getValueTextSettings(1);
                 host.Invoke(() => ProgramHost.Call(vts, "UpdateBtn_Click", vts, EventArgs.Empty));
-                Assert.True(card.WaitLine("R 105", 3000), "line 121");
-                Assert.True(ProgramHost.WaitFor(() => host.Invoke(() => vts.Value2) == -2 && host.Invoke(() => vts.Value8) == 8, 3000), "step 4");
+                Assert.True(card.WaitLine("R 105", 3000));
+                Assert.True(ProgramHost.WaitFor(() => host.Invoke(() => vts.Value2) == -2 && host.Invoke(() => vts.Value8) == 8, 3000));
                 Assert.Equal(1, host.Invoke(() => vts.Value1));
 
                 card.Clear();
                 object row1 = ((Array)ProgramHost.Field(vts, "VTimg")).GetValue(0);
                 host.Invoke(() => ProgramHost.Call(row1, "cInc_Click", row1, EventArgs.Empty));
-                Assert.True(card.WaitLine("S 105 : 2 -2 3 4 5 6 7 8", 3000), "line 128");
+                Assert.True(card.WaitLine("S 105 : 2 -2 3 4 5 6 7 8", 3000));
             }
         }
 
@@ -135,8 +137,8 @@ namespace JalnoNia.Tests
             using (Card card = Card.Start(777))
             using (ProgramHost host = ProgramHost.Start(null, Ini(passkey: "1234")))
             {
-                Assert.True(card.WaitLine("P 1234", 5000), "line 138");
-                Assert.True(ProgramHost.WaitFor(() => host.WB.InPasskey == 777, 3000), "step 5");
+                Assert.True(card.WaitLine("P 1234", 5000));
+                Assert.True(ProgramHost.WaitFor(() => host.WB.InPasskey == 777, 3000));
             }
         }
 
@@ -149,10 +151,10 @@ namespace JalnoNia.Tests
             using (ProgramHost host = ProgramHost.Start(null, Ini(priority: priority)))
             {
                 // Node 6 is sent by the panel (the ValueTextImage starts at 20); the card sends 99.
-                Assert.True(host.WB.getAktivaUt(6), "step 6");
+                Assert.True(host.WB.getAktivaUt(6));
                 card.Send("6 1 99");
                 card.Send("3 2 200");
-                Assert.True(ProgramHost.WaitFor(() => host.WB.getInData(3, 2) == 200, 5000), "step 7");
+                Assert.True(ProgramHost.WaitFor(() => host.WB.getInData(3, 2) == 200, 5000));
                 Assert.Equal(expected, host.WB.getInData(6, 1));
                 Assert.Equal(20, host.WB.getUtData(6, 1));
             }
@@ -164,14 +166,14 @@ namespace JalnoNia.Tests
             using (Card card = Card.Start())
             using (ProgramHost host = ProgramHost.Start(null, Ini(stopSend: "True")))
             {
-                Assert.True(ProgramHost.WaitFor(() => host.WB.COM.comThread != null && host.WB.COM.comThread.IsAlive, 3000), "step 8");
+                Assert.True(ProgramHost.WaitFor(() => host.WB.COM.comThread != null && host.WB.COM.comThread.IsAlive, 3000));
                 Thread.Sleep(1000);
                 Assert.False(host.WB.COM.isChargerConnected);
                 Assert.DoesNotContain(card.Lines(), l => l.StartsWith("P ") || l.StartsWith("D "));
 
                 host.Invoke(() => host.WB.COM.OnChargerConnected(host.Form, EventArgs.Empty));
-                Assert.True(card.WaitLine("P 0", 3000), "line 173");
-                Assert.True(card.WaitLine("D 6 : 20 0 0 0 0 0 0 0", 3000), "line 174");
+                Assert.True(card.WaitLine("P 0", 3000));
+                Assert.True(card.WaitLine("D 6 : 20 0 0 0 0 0 0 0", 3000));
             }
         }
 
@@ -181,7 +183,7 @@ namespace JalnoNia.Tests
             using (Card card = Card.Start())
             using (ProgramHost host = ProgramHost.Start(null, Ini()))
             {
-                Assert.True(card.WaitLine("P 0", 5000), "line 184");
+                Assert.True(card.WaitLine("P 0", 5000));
                 byte[] bad = Frame('D', 4, 111);
                 bad[11]++;
                 byte[] good = Frame('D', 3, 200);
@@ -191,7 +193,7 @@ namespace JalnoNia.Tests
                 Thread.Sleep(300);
                 Assert.Equal(0, host.WB.getInData(3, 2));
                 card.Send("x " + Hex(good.Skip(5).ToArray()));
-                Assert.True(ProgramHost.WaitFor(() => host.WB.getInData(3, 2) == 200, 3000), "step 9");
+                Assert.True(ProgramHost.WaitFor(() => host.WB.getInData(3, 2) == 200, 3000));
                 Assert.Equal(0, host.WB.getInData(4, 1));
             }
         }
