@@ -59,11 +59,14 @@ namespace JalnoNia.Tests
 
         private void Run()
         {
-            ResetSingletons();
             uiThread = new Thread(() =>
             {
                 try
                 {
+                    // The whiteboard (and the link's GUI timers) is made here on the new UI thread,
+                    // so no thread left from an earlier start can make it on its own.
+                    ResetSingletons();
+                    WhiteBoard.GetInstance();
                     Form = new global::JalnoNia.JalnoNia();
                     WB = WhiteBoard.GetInstance();
                     ready.Set();
