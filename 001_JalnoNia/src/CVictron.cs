@@ -581,19 +581,17 @@ namespace JalnoNia
 
                             word = L[index + 7];
                             word += Convert.ToUInt16(L[index + 8] << 8);
-                            // word / 100 is integer division done before the decimal conversion,
-                            // so the fraction is dropped. For example, 1375 becomes 13, not 13.75.
-                            DcVolage = Convert.ToDecimal(word / 100);
+                            DcVolage = Convert.ToDecimal(word) / 100;
 
                             Bottom = L[index + 9];
                             Bottom += Convert.ToUInt32(L[index + 10] << 8);
                             Bottom += Convert.ToUInt32(L[index + 11] << 16);
-                            DcCurrentUsed = Convert.ToDecimal(Bottom / 100);
+                            DcCurrentUsed = Convert.ToDecimal(Bottom) / 100;
 
                             dword = L[index + 12];
                             dword += Convert.ToUInt32(L[index + 13] << 8);
                             dword += Convert.ToUInt32(L[index + 14] << 16);
-                            DcCurrentFromCharger = Convert.ToDecimal(dword / 100);
+                            DcCurrentFromCharger = Convert.ToDecimal(dword) / 100;
                             dataReceived = true;
 
                         }

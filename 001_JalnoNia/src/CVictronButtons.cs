@@ -102,7 +102,7 @@ namespace JalnoNia
                     if (WB.FileExists(AppPath + "\\" + value))
                     {
                         cImg = value;
-                        this.Bild1 = new Bitmap(AppPath + "\\" + value);
+                        this.Bild1 = new Bitmap(System.IO.Path.Combine(AppPath, value));
                         
                         // Bild1 is shown until the first state change event picks the right image.
                         this.Image = this.Bild1;     // Foto ändrar sig om det är på..
@@ -133,7 +133,7 @@ namespace JalnoNia
                     {
                         cImg2 = value;
                         // Img2 does not change the displayed image until the next state change.
-                        Bild2 = new Bitmap(AppPath + "\\" + value);
+                        Bild2 = new Bitmap(System.IO.Path.Combine(AppPath, value));
                               
                         Bild2_Marked = (Bitmap)Bild2.Clone();
                         Pen p = new Pen(Color.Blue, 8);

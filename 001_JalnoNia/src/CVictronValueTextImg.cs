@@ -278,7 +278,7 @@ namespace JalnoNia
                     if(WB.FileExists(path + "\\" + value))
                     {
                         cLeftImageStr = value;  
-                        cDec.Image = new System.Drawing.Bitmap(path + "\\" + value);
+                        cDec.Image = new System.Drawing.Bitmap(System.IO.Path.Combine(path, value));
                         ValueText_Resize(this, EventArgs.Empty); 
                     }
                     else
@@ -302,7 +302,7 @@ namespace JalnoNia
                     if(WB.FileExists(path + "\\" + value))
                     {
                         cRightImageStr = value;  
-                        cInc.Image = new System.Drawing.Bitmap(path + "\\" + value);
+                        cInc.Image = new System.Drawing.Bitmap(System.IO.Path.Combine(path, value));
                         ValueText_Resize(this, EventArgs.Empty); 
                     }
                     else

@@ -376,7 +376,7 @@ namespace JalnoNia
         }
         #endregion
 
-        #region LoadVictronComport, LoadVictronButtons, LoadVictronLeds, LoadVictronValueTextImage
+        #region LoadVictronComport, LoadVictronButtons, LoadVictronLeds, LoadVictronValueTextImage, LoadVictronValueLabel
         
         /// <summary>
         /// Creates the shared WB.Victron on the first call only and reuses it after that. WinID is
@@ -676,6 +676,63 @@ namespace JalnoNia
             catch (Exception e)
             {
                 WB.NotifyAboutError("Project.LoadVictronValueTextImage", e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Builds one DC readout under Nr (1..32); Type picks the value of the inverter's DC frame.
+        /// </summary>
+        private void LoadVictronValueLabel(XmlNode node, int WinID)
+        {
+            int Nr = 0;
+            CVictronValueLabel VictronValueLabel = null;
+
+            try
+            {
+                if ((WinID >= 1 && WinID <= 101) && (getWindow(WinID) != null))
+                {
+                    foreach (XmlNode n in node.ChildNodes)
+                    {
+                        switch (n.Name)
+                        {
+                            case "Nr":
+                                Nr = Convert.ToInt32(n.InnerXml);
+                                VictronValueLabel = new CVictronValueLabel();
+                                if ((Nr >= 1) && (Nr <= 32)) getWindow(WinID).addVictronValueLabel(Nr, VictronValueLabel);
+                                break;
+                        }
+                    }
+                    if ((Nr > 0) && (VictronValueLabel != null))
+                    {
+                        foreach (XmlNode n in node.ChildNodes)
+                        {
+                            switch (n.Name)
+                            {
+                                case "Type":
+                                    if (n.InnerXml == "DcVoltage") VictronValueLabel.ValueType = E_VictronValues.DC_VOLTAGE;
+                                    if (n.InnerXml == "DcCurrentUsed") VictronValueLabel.ValueType = E_VictronValues.DC_CURRENT_USED;
+                                    if (n.InnerXml == "DcCurrentFromCharger") VictronValueLabel.ValueType = E_VictronValues.DC_CURRENT_FROM_CHARGER;
+                                    break;
+                                case "X":
+                                    VictronValueLabel.Left = Convert.ToInt32(n.InnerXml);
+                                    break;
+                                case "Y":
+                                    VictronValueLabel.Top = Convert.ToInt32(n.InnerXml);
+                                    break;
+                                case "Width":
+                                    VictronValueLabel.Width = Convert.ToInt32(n.InnerXml);
+                                    break;
+                                case "Height":
+                                    VictronValueLabel.Height = Convert.ToInt32(n.InnerXml);
+                                    break;
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                WB.NotifyAboutError("Project.LoadVictronValueLabel", e.Message);
             }
         }
         #endregion

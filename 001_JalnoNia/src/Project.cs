@@ -930,6 +930,17 @@ namespace JalnoNia
 									WB.NotifyAboutError( "Project.LoadWindows->LoadVictronValueTextImg", e.Message);
 								}
 								break;
+							case "VictronValueLabel":
+								try
+								{
+									if(WindowID >= 1 && WindowID <= 100 + 1 && W[WindowID-1] != null)
+										this.LoadVictronValueLabel(element, WindowID);
+								}
+								catch(Exception e)
+								{
+									WB.NotifyAboutError( "Project.LoadWindows->LoadVictronValueLabel", e.Message);
+								}
+								break;
 							#endregion
 
 

@@ -84,6 +84,7 @@ namespace JalnoNia
         private CVictronLed[] VictronLed = new CVictronLed[32];
         private CVictronButtons[] VictronButton = new CVictronButtons[32];
         private CVictronValueTextImg[] VictronValueText = new CVictronValueTextImg[32];
+        private CVictronValueLabel[] VictronValueLabel = new CVictronValueLabel[32];
 
         //LinkedWindow kallas när systemdata resolveras.
         public event LinkEventHandler LinkedWindow
@@ -1580,6 +1581,44 @@ namespace JalnoNia
             catch (Exception ex)
             {
                 WB.NotifyAboutError("getVictronValueText", ex.Message);
+                return null;
+            }
+        }
+
+        public void addVictronValueLabel(int pos, CVictronValueLabel VL)
+        {
+            try
+            {
+                if (pos >= 1 && pos <= 32)
+                {
+                    VictronValueLabel[pos - 1] = VL;
+                    this.Controls.Add(VictronValueLabel[pos - 1]);
+                    VictronValueLabel[pos - 1].BringToFront();
+                    if (c_Background != null) c_Background.SendToBack();
+                }
+            }
+            catch (Exception ex)
+            {
+                WB.NotifyAboutError("addVictronValueLabel", ex.Message);
+            }
+        }
+
+        public CVictronValueLabel getVictronValueLabel(int pos)
+        {
+            try
+            {
+                if (pos >= 1 && pos <= 32)
+                {
+                    return VictronValueLabel[pos - 1];
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            catch (Exception ex)
+            {
+                WB.NotifyAboutError("getVictronValueLabel", ex.Message);
                 return null;
             }
         }

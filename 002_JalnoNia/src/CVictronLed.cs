@@ -175,7 +175,7 @@ namespace JalnoNia
                     {
 
                         cImg = value;
-                        Bild1 = new Bitmap(AppPath + @"\" + value);
+                        Bild1 = new Bitmap(System.IO.Path.Combine(AppPath, value));
                         Image = Bild1;
                     }
                     else
@@ -207,7 +207,7 @@ namespace JalnoNia
                     {
 
                         cImg2 = value;
-                        Bild2 = new Bitmap(AppPath + @"\" + value);
+                        Bild2 = new Bitmap(System.IO.Path.Combine(AppPath, value));
 
                     }
                     else
