@@ -7,7 +7,7 @@ through a symlink COMn beside the exe. Frames on the wire (both ways) are
 except the DC frame, which starts 0x0F 0x20 (17 bytes).
 It answers what CVictron sends:
   - LED status request 02 FF 4C B3 -> LED frame 05 FF 4C ON BLINK 00 CHK, then a DC frame
-    0F 20 00 00 00 00 VOLT(2) USED(3) CHARGER(3) 00 CHK (little endian, in hundredths);
+    0F 20 00 00 00 00 00 VOLT(2) USED(3) CHARGER(3) 00 CHK (17 bytes; little endian, hundredths);
   - set-state frame 07 FF 53 STATE SHORE MAX 01 01|16 CHK -> printed as one line
     "SET state=S shore=B max=M end=01" (end=16 is the frame Stop sends before closing).
 Lines on stdin set what it answers:
@@ -16,11 +16,17 @@ Lines on stdin set what it answers:
   dc VOLT USED CHG   DC voltage and the two currents, e.g. "dc 13.6 4.25 1.5"
   mute / unmute      stop / resume answering (the panel then sees no LED frames)
   raw HEX...         send these bytes as they are, e.g. "raw 05 FF 4C 01 00 00 AF"
-Usage: python3 inverter.py PTY   (PTY = the stand-in's end of the socat pair)
+The stand-in ends (and with it the socat pair) when its input ends (Ctrl-D) or on a signal.
+Usage: python3 inverter.py LINK   e.g. python3 stubs/inverter.py bin/Debug/net48/COM5
+LINK is the path the panel opens; socat makes the pty pair, LINK -> the panel's end.
 """
 import os
 import select
+import signal
+import subprocess
 import sys
+import tempfile
+import time
 
 STATES = {1: "CHARGE_ONLY", 2: "INVERTER_ONLY", 3: "ON", 4: "OFF"}
 
@@ -41,7 +47,7 @@ def dc_frame(volt, used, charger):
     v = int(round(volt * 100)) & 0xFFFF
     u = int(round(used * 100)) & 0xFFFFFF
     c = int(round(charger * 100)) & 0xFFFFFF
-    body = [0x0F, 0x20, 0, 0, 0, 0, v & 0xFF, v >> 8,
+    body = [0x0F, 0x20, 0, 0, 0, 0, 0, v & 0xFF, v >> 8,
             u & 0xFF, (u >> 8) & 0xFF, u >> 16,
             c & 0xFF, (c >> 8) & 0xFF, c >> 16, 0]
     return with_chk(body)
@@ -54,23 +60,37 @@ def say(text):
 
 def main():
     if len(sys.argv) != 2:
-        sys.exit("usage: inverter.py PTY")
-    fd = os.open(sys.argv[1], os.O_RDWR | os.O_NOCTTY)
+        sys.exit("usage: inverter.py LINK")
+    peer = os.path.join(tempfile.mkdtemp(prefix="inverter-"), "inverter")
+    socat = subprocess.Popen(["socat", "pty,raw,echo=0,link=" + os.path.abspath(sys.argv[1]),
+                              "pty,raw,echo=0,link=" + peer])
+    signal.signal(signal.SIGTERM, lambda *a: sys.exit(0))
+    try:
+        while not os.path.exists(peer) or not os.path.lexists(sys.argv[1]):
+            time.sleep(0.05)
+        run(os.open(peer, os.O_RDWR | os.O_NOCTTY), sys.argv[1])
+    except KeyboardInterrupt:
+        pass
+    finally:
+        socat.terminate()
+        socat.wait()
+
+
+def run(fd, link):
     led_on, led_blink = 0, 0
     dc = (0.0, 0.0, 0.0)
     muted = False
     buf = bytearray()
-    stdin_open = True
     pending = b""
-    say("inverter stand-in on " + sys.argv[1])
+    say("inverter stand-in on " + link)
     while True:
-        watch = [fd] + ([0] if stdin_open else [])
+        watch = [fd, 0]
         ready, _, _ = select.select(watch, [], [])
         lines = []
         if 0 in ready:
             got = os.read(0, 1024)
             if not got:
-                stdin_open = False
+                return
             pending += got
             while b"\n" in pending:
                 line, pending = pending.split(b"\n", 1)
@@ -100,6 +120,8 @@ def main():
                 data = os.read(fd, 256)
             except OSError:
                 data = b""
+            if not data:
+                return      # socat's end is gone
             buf.extend(data)
             # A frame is LEN + 2 bytes summing to 0 mod 256; anything else drops one byte.
             while len(buf) >= 3:

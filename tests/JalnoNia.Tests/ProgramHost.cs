@@ -38,6 +38,8 @@ namespace JalnoNia.Tests
         /// <param name="ini">Ini.xml to write; null removes it, so the program makes a new one.</param>
         public static ProgramHost Start(string xml = null, string ini = null, bool keepValues = false)
         {
+            // The shipped layout opens the Victron port COM5: the inverter stand-in must be on it.
+            if (xml == null) Inverter.Ensure();
             WriteFiles(xml, ini, keepValues);
             ProgramHost host = new ProgramHost();
             host.Run();
