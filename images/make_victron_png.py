@@ -1,17 +1,18 @@
 #!/usr/bin/env python3
 """Writes the blank placeholder images of the Victron window (window 20 of XMLToPDA.xml):
-plain one-colour PNGs, since the layout's own art is not part of the sources."""
+plain one-colour 30x30 PNGs, since the layout's own art is not part of the sources (Mono's
+libgdiplus drew the 100x40 and 30x40 ones made this way as nothing, so all are square)."""
 import os
 import struct
 import zlib
 
 IMAGES = {
-    "victron_btn.png": (100, 40, (200, 200, 200)),     # VictronButton, unit in another state
-    "victron_btn_on.png": (100, 40, (60, 180, 75)),    # VictronButton, unit in this state
+    "victron_btn.png": (30, 30, (200, 200, 200)),     # VictronButton, unit in another state
+    "victron_btn_on.png": (30, 30, (60, 180, 75)),    # VictronButton, unit in this state
     "victron_led_off.png": (30, 30, (70, 70, 70)),     # VictronLed off
     "victron_led_on.png": (30, 30, (255, 220, 0)),     # VictronLed on
-    "victron_minus.png": (30, 40, (150, 150, 230)),    # VictronValueText -
-    "victron_plus.png": (30, 40, (230, 150, 150)),     # VictronValueText +
+    "victron_minus.png": (30, 30, (150, 150, 230)),    # VictronValueText -
+    "victron_plus.png": (30, 30, (230, 150, 150)),     # VictronValueText +
 }
 
 
