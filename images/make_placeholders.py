@@ -19,6 +19,12 @@ for name, w, h, rgb in [
     ("chamber_on.png", 80, 80, (120, 220, 120)),    # Chamber chosen
     ("log_start.png", 80, 60, (180, 230, 180)),     # IntervalLog
     ("log_stop.png", 80, 60, (230, 180, 180)),      # IntervalLog running
+    ("victron_btn.png", 30, 30, (200, 200, 200)),   # VictronButton, unit in another state
+    ("victron_btn_on.png", 30, 30, (60, 180, 75)),  # VictronButton, unit in this state
+    ("victron_led_off.png", 30, 30, (70, 70, 70)),  # VictronLed off
+    ("victron_led_on.png", 30, 30, (255, 220, 0)),  # VictronLed on
+    ("victron_minus.png", 30, 30, (150, 150, 230)), # VictronValueText -
+    ("victron_plus.png", 30, 30, (230, 150, 150)),  # VictronValueText +
     ("vc_dec.png", 30, 30, (200, 200, 200)),        # ValueTextImage/RemoteValueText/ValueTextTimeMode minus
     ("vc_inc.png", 30, 30, (170, 170, 170)),        # ... plus
     ("vc_bar.png", 200, 30, (0, 160, 0)),           # BarGraph bar
