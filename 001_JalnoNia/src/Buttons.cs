@@ -68,7 +68,8 @@ namespace JalnoNia
                 WB = WhiteBoard.GetInstance();
                 Locked = false;
                 // Image, sound and document names are resolved relative to the folder of the
-                // running assembly. Each is joined as AppPath + "\" + name.
+                // running assembly. Each is joined as AppPath + "\" + name. Images are read through a
+                // FileStream, which finds such a path under Mono with MONO_IOMAP as File.Exists does.
                 AppPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
                 // This subscription is removed again by the ButtonType setter. It is kept only for
                 // FEEDBACK and LED, so other types never react to input changes.
@@ -197,7 +198,7 @@ namespace JalnoNia
                     if (WB.FileExists(AppPath + "\\" + value))
                     {
                         this.cImg = value;
-                        Bild1 = new Bitmap(AppPath + "\\" + value);
+                        Bild1 = new Bitmap(System.IO.File.OpenRead(AppPath + "\\" + value));
                         this.Image = Bild1;
 
                         Bild1_Marked = (Bitmap)Bild1.Clone();
@@ -232,7 +233,7 @@ namespace JalnoNia
                     if (WB.FileExists(AppPath + "\\" + value))
                     {
                         this.cImg2 = value;
-                        Bild2 = new Bitmap(AppPath + "\\" + value);
+                        Bild2 = new Bitmap(System.IO.File.OpenRead(AppPath + "\\" + value));
 
                         Bild2_Marked = (Bitmap)Bild2.Clone();
                         Pen pen = new Pen(Color.Blue, 8);

@@ -26,7 +26,7 @@ namespace JalnoNia
 				// out-of-range pos; the message box is shown for either.
 				if(this.getWindow(pos) != null)
 				{
-					if(pos >=0 && pos <=99)
+					if(pos >=0 && pos <=100)
 					{
 						// Window numbers are 1-based, so q runs 1..W.Length (1..100) to match
 						// getWindow; slot W[q-1] belongs to window q.
