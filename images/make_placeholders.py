@@ -14,6 +14,8 @@ def png(path, w, h, rgb):
 here = os.path.dirname(os.path.abspath(__file__))
 for name, w, h, rgb in [
     ("button.png", 100, 40, (192, 192, 192)),       # buttons
+    ("btn.png", 100, 40, (211, 211, 211)),          # buttons of window 3 (Img)
+    ("btn_on.png", 100, 40, (144, 238, 144)),       # ... pressed or latched (Img2)
     ("reset.png", 40, 40, (200, 200, 200)),         # ValueCountReset/ValueTextTime reset
     ("chamber_off.png", 80, 80, (160, 160, 160)),   # Chamber
     ("chamber_on.png", 80, 80, (120, 220, 120)),    # Chamber chosen

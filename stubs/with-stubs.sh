@@ -7,15 +7,18 @@
 # - MONO_IOMAP=all: the code joins paths with backslashes;
 # - ALSA_CONFIG_PATH=asoundrc (beside the exe): no sound card here, ALSA's default device is a
 #   null sink, so the program's sounds play silently;
-# - LD_PRELOAD of winpaths.so (backslash paths for image files) and ptyshim.so (serial ports
-#   on a pseudo-terminal).
+# - LD_PRELOAD of winpaths.so (backslash paths for image files), ptyshim.so (serial ports
+#   on a pseudo-terminal) and shellopen.so (documents handed to xdg-open), with the stand-in
+#   opener stubs/opener/xdg-open first on PATH.
 set -e
 STUBS_EXE_DIR=$(cd "$1" && pwd)
 shift
 export STUBS_EXE_DIR
 export MONO_IOMAP=all
 export ALSA_CONFIG_PATH="$STUBS_EXE_DIR/asoundrc"
+PATH="$(cd "$(dirname "$0")" && pwd)/opener:$PATH"
+export PATH
 exec xvfb-run -a -s '-screen 0 800x600x24' sh -c '
 matchbox-window-manager >/dev/null 2>&1 &
-export LD_PRELOAD="$STUBS_EXE_DIR/winpaths.so $STUBS_EXE_DIR/ptyshim.so"
+export LD_PRELOAD="$STUBS_EXE_DIR/winpaths.so $STUBS_EXE_DIR/ptyshim.so $STUBS_EXE_DIR/shellopen.so"
 "$@"' sh "$@"
