@@ -1603,26 +1603,6 @@ namespace JalnoNia
             }
         }
 
-        public CVictronValueLabel getVictronValueLabel(int pos)
-        {
-            try
-            {
-                if (pos >= 1 && pos <= 32)
-                {
-                    return VictronValueLabel[pos - 1];
-                }
-                else
-                {
-                    return null;
-                }
-            }
-            catch (Exception ex)
-            {
-                WB.NotifyAboutError("getVictronValueLabel", ex.Message);
-                return null;
-            }
-        }
-
         public void addVideoPanel(int pos, VideoComponent.VideoPanel V)
         {
             try 

@@ -87,7 +87,8 @@ namespace JalnoNia.Tests
         private static CVictronButtons Button(ProgramHost host, int nr) { return host.WB.P.getWindow(20).getVictronButton(nr); }
         private static CVictronValueTextImg ValueText(ProgramHost host, int nr) { return host.WB.P.getWindow(20).getVictronValueText(nr); }
         private static CVictronLed Led(ProgramHost host, int nr) { return host.WB.P.getWindow(20).getVictronLed(nr); }
-        private static CVictronValueLabel DcLabel(ProgramHost host, int nr) { return host.WB.P.getWindow(20).getVictronValueLabel(nr); }
+        // The labels of window 20 in layout order: DC voltage, current used, current from charger.
+        private static CVictronValueLabel DcLabel(ProgramHost host, int nr) { return host.WB.P.getWindow(20).Controls.OfType<CVictronValueLabel>().Reverse().ElementAt(nr - 1); }
 
         private static ProgramHost Start(Inverter inv, bool keepValues = false)
         {
