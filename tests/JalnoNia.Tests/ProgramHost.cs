@@ -33,7 +33,7 @@ namespace JalnoNia.Tests
         public static ProgramHost Start(string xml = null, string ini = null, bool keepValues = false)
         {
             // The shipped layout opens the Victron port COM5: the inverter stand-in must be on it.
-            if (xml == null) Inverter.Ensure();
+            if (xml == null || xml.Contains("<VictronComPort>")) Inverter.Ensure();
             WriteFiles(xml, ini, keepValues);
             ProgramHost host = new ProgramHost();
             host.Run();
