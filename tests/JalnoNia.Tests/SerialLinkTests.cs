@@ -38,7 +38,9 @@ namespace JalnoNia.Tests
                     // BitMin..BitMax 0..250 shown as ValueMin..ValueMax 0..100.
                     Assert.True(ProgramHost.WaitFor(() => host.Invoke(() => ((Label)ProgramHost.Field(vt, "cText2")).Text) == "80", 5000));
                     Assert.Equal(200, host.WB.getInData(3, 2));
-                    Assert.Equal(E_ComStatus.E_Online, host.WB.COM.ComStatus);
+                    // The screen's periodic redraw can show the value before the watchdog has
+                    // turned the link Online.
+                    Assert.True(ProgramHost.WaitFor(() => host.WB.COM.ComStatus == E_ComStatus.E_Online, 5000));
                 }
             }
         }
