@@ -165,17 +165,27 @@ namespace JalnoNia.Tests
         [Fact]
         public void NothingIsSentWhileChargerDisconnectedWhenIniSaysSo()
         {
-            using (Card card = Card.Start())
-            using (ProgramHost host = ProgramHost.Start(null, Ini(stopSend: "True")))
+            // The charger is reported by the coredll stand-in from ACLineStatus.txt beside the exe.
+            string acLine = Path.Combine(ProgramHost.ExeDir, "ACLineStatus.txt");
+            File.WriteAllText(acLine, "0");
+            try
             {
-                Assert.True(ProgramHost.WaitFor(() => host.WB.COM.comThread != null && host.WB.COM.comThread.IsAlive, 3000));
-                Thread.Sleep(1000);
-                Assert.False(host.WB.COM.isChargerConnected);
-                Assert.DoesNotContain(card.Lines(), l => l.StartsWith("P ") || l.StartsWith("D "));
+                using (Card card = Card.Start())
+                using (ProgramHost host = ProgramHost.Start(null, Ini(stopSend: "True")))
+                {
+                    Assert.True(ProgramHost.WaitFor(() => host.WB.COM.comThread != null && host.WB.COM.comThread.IsAlive, 3000));
+                    Thread.Sleep(1000);
+                    Assert.False(host.WB.COM.isChargerConnected);
+                    Assert.DoesNotContain(card.Lines(), l => l.StartsWith("P ") || l.StartsWith("D "));
 
-                host.Invoke(() => host.WB.COM.OnChargerConnected(host.Form, EventArgs.Empty));
-                Assert.True(card.WaitLine("P 0", 3000));
-                Assert.True(card.WaitLine("D 6 : 20 0 0 0 0 0 0 0", 3000));
+                    File.WriteAllText(acLine, "1");
+                    Assert.True(card.WaitLine("P 0", 5000));
+                    Assert.True(card.WaitLine("D 6 : 20 0 0 0 0 0 0 0", 3000));
+                }
+            }
+            finally
+            {
+                File.Delete(acLine);
             }
         }
 
