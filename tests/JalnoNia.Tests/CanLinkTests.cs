@@ -34,9 +34,7 @@ namespace JalnoNia.Tests
 
         static string Ini(string priority)
         {
-            return "<?xml version=\"1.0\"?><Settings><ComPort>CAN1</ComPort><Baud>38400</Baud><Duplex>FULL</Duplex>" +
-                   "<Kabel>CABLE</Kabel><LongTimeout>10</LongTimeout><Passkey>0</Passkey><KeyLock>False</KeyLock>" +
-                   "<Priority>" + priority + "</Priority><StopSendWhenChargerDisconneced>False</StopSendWhenChargerDisconneced></Settings>";
+            return ProgramHost.Ini("CAN1", priority: priority);
         }
 
         /// <summary>The card end of the bus: sends node frames on request, keeps what the panel sends.</summary>

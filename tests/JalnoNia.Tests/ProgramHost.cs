@@ -40,6 +40,15 @@ namespace JalnoNia.Tests
             return host;
         }
 
+        /// <summary>A whole Ini.xml with these link settings (the rest as the program's defaults).</summary>
+        public static string Ini(string comPort = "COM1", string passkey = "0", string priority = "CAN", string stopSend = "False")
+        {
+            return "<?xml version=\"1.0\"?><Settings><ComPort>" + comPort + "</ComPort><Baud>38400</Baud><Duplex>FULL</Duplex>" +
+                   "<Kabel>CABLE</Kabel><LongTimeout>10</LongTimeout><Passkey>" + passkey + "</Passkey><KeyLock>False</KeyLock>" +
+                   "<Priority>" + priority + "</Priority><StopSendWhenChargerDisconneced>" + stopSend +
+                   "</StopSendWhenChargerDisconneced></Settings>";
+        }
+
         public static void WriteFiles(string xml, string ini, bool keepValues)
         {
             string layout = Path.Combine(ExeDir, "XMLToPDA.xml");

@@ -20,10 +20,7 @@ namespace JalnoNia.Tests
     {
         private static string Ini(string passkey = "0", string priority = "CAN", string stopSend = "False")
         {
-            return "<?xml version=\"1.0\"?><Settings><ComPort>COM1</ComPort><Baud>38400</Baud><Duplex>FULL</Duplex>" +
-                   "<Kabel>CABLE</Kabel><LongTimeout>10</LongTimeout><Passkey>" + passkey + "</Passkey><KeyLock>False</KeyLock>" +
-                   "<Priority>" + priority + "</Priority><StopSendWhenChargerDisconneced>" + stopSend +
-                   "</StopSendWhenChargerDisconneced></Settings>";
+            return ProgramHost.Ini("COM1", passkey, priority, stopSend);
         }
 
         [Fact]
