@@ -155,6 +155,9 @@ namespace JalnoNia.Tests
                 uiThread.Join(20000);
             }
             try { if (WB != null) WB.COM.Stop(); } catch (Exception) { }
+            // Only Exit program stops the charger poll; a closed program's poll must not outlive it
+            // in the shared test process.
+            try { Call(Form, "StopChargeDetecting"); } catch (Exception) { }
             try { object saver = SaverType.GetMethod("GetInstance").Invoke(null, null); Call(saver, "StopSettingsSaverThread"); } catch (Exception) { }
         }
     }
