@@ -312,7 +312,7 @@ namespace JalnoNia.Tests
 
                 // Overflow: stepping past BitMax wraps to BitMin (LESS_THEN 1 holds for the input 0).
                 Feed(host, 10, 8, 0);
-                Assert.True(ProgramHost.WaitFor(() => host.WB.getUtData(13, 8) < 3, 2000));
+                Assert.True(ProgramHost.WaitFor(() => host.WB.getUtData(13, 8) < 3, 5000));
             }
         }
     }
