@@ -310,9 +310,14 @@ namespace JalnoNia.Tests
                 host.Invoke(() => ProgramHost.Call(v(4), "cInc_Click", v(4), EventArgs.Empty));
                 Assert.Equal(1, host.WB.getUtData(13, 4));
 
-                // Overflow: stepping past BitMax wraps to BitMin (LESS_THEN 1 holds for the input 0).
-                Feed(host, 10, 8, 0);
-                Assert.True(ProgramHost.WaitFor(() => host.WB.getUtData(13, 8) < 3, 5000));
+                // Overflow: a step past BitMax wraps to BitMin (the stepper's own tick, from BitMax).
+                CRemoteValueTextImg rvt = (CRemoteValueTextImg)Ctl(host, "RVTImg", 1);
+                host.Invoke(() =>
+                {
+                    rvt.BitValue = 3;
+                    ProgramHost.Call(rvt, "ClickTimerINC_Tick", rvt, EventArgs.Empty);
+                });
+                Assert.True(host.WB.getUtData(13, 8) < 3);
             }
         }
     }
