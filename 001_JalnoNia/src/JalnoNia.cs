@@ -611,6 +611,10 @@ namespace JalnoNia
                 WB.COM.Stop();
                 Thread.Sleep(1000);
                 CloseSplash();
+                // The charger poll and the saver are foreground threads: whatever closed the form,
+                // they must end with it, or the process keeps running.
+                StopChargeDetecting();
+                if (SettingsSaver != null) SettingsSaver.StopSettingsSaverThread();
             }
             catch (Exception E)
             {

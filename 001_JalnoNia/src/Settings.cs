@@ -91,11 +91,14 @@ namespace JalnoNia
         {
             try
             {
+                // Every field is read before any is set, so a rejected OK changes nothing.
+                int baud = Convert.ToInt32(this.BaudText.Text);
+                ushort passkey = Convert.ToUInt16(this.PasskeyText.Text);
                 WB.COM.PortName = this.ComPortText.Text;
-                WB.COM.BaudRate = Convert.ToInt32(this.BaudText.Text);
+                WB.COM.BaudRate = baud;
                 WB.COM.Transfer = ((string)this.KabelBox.SelectedItem == "BT") ? TransferMode.TRANSFERMODE_BT : TransferMode.TRANSFERMODE_CABLE;
                 WB.COM.Priority = ((string)this.PriorityBox.SelectedItem == "BT") ? PRIORITY.BT : PRIORITY.CAN;
-                WB.OutPasskey = Convert.ToUInt16(this.PasskeyText.Text);
+                WB.OutPasskey = passkey;
                 WB.AnvändTangentlås = this.KeyLockCheck.Checked;
                 WB.COM.StopSendWhenChargerDisconneced = this.StopSendCheck.Checked;
                 this.Hide();

@@ -223,7 +223,7 @@ namespace JalnoNia.Tests
         }
 
         /// <summary>The card stand-in process: lines to its input, lines it prints.</summary>
-        private sealed class Card : IDisposable
+        internal sealed class Card : IDisposable
         {
             private Process p;
             private readonly List<string> lines = new List<string>();

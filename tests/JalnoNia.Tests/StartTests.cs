@@ -37,6 +37,16 @@ namespace JalnoNia.Tests
             }
         }
 
+        private static System.Drawing.Color ScreenPixel(int x, int y)
+        {
+            using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(1, 1))
+            {
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b))
+                    g.CopyFromScreen(x, y, 0, 0, new System.Drawing.Size(1, 1));
+                return b.GetPixel(0, 0);
+            }
+        }
+
         [Fact]
         public void StartOpensStartPageWithConnectionOverlay()
         {
@@ -79,14 +89,22 @@ namespace JalnoNia.Tests
             {
                 Answer("No");
                 Assert.True(ProgramHost.WaitFor(() => host.Exited, 15000), "the program did not close");
+                // The charger poll and the saver, foreground threads, end with the form.
+                object saver = ProgramHost.SaverType.GetMethod("GetInstance").Invoke(null, null);
+                Assert.False(((System.Threading.Thread)ProgramHost.Field(host.Form, "detectChargerChangeingThread")).IsAlive);
+                Assert.True(ProgramHost.WaitFor(() => !((System.Threading.Thread)ProgramHost.Field(saver, "m_WorkerThread")).IsAlive, 2000));
             }
         }
 
         [Fact]
         public void ExitPanelBackAndExitProgram()
         {
-            using (ProgramHost host = ProgramHost.Start())
+            using (SerialLinkTests.Card card = SerialLinkTests.Card.Start())
+            using (ProgramHost host = ProgramHost.Start(null, ProgramHost.Ini()))
             {
+                // The link is up, so stopping it at exit reports Offline.
+                card.Send("3 2 200");
+                Assert.True(ProgramHost.WaitFor(() => host.WB.COM.ComStatus == E_ComStatus.E_Online, 8000));
                 Buttons exit = host.Invoke(() => host.WB.P.getWindow(1).getBtn(2));
                 Panel form1Panel = host.Form.Form1Panel;
                 // B_EXIT shows the back/exit panel over the start page.
@@ -107,7 +125,14 @@ namespace JalnoNia.Tests
                 object saver = ProgramHost.SaverType.GetMethod("GetInstance").Invoke(null, null);
                 System.Threading.Thread comThread = host.WB.COM.comThread;
                 host.Form.BeginInvoke((Action)(() => ProgramHost.Call(host.Form, "ExitBtn_Click", host.Form, EventArgs.Empty)));
+                // The closing notice is on screen while exit stops the link (whose Offline report
+                // shows the main form again) and waits in the Closing handler.
+                DateTime start = DateTime.Now;
+                System.Drawing.Rectangle screen = Screen.PrimaryScreen.Bounds;
+                for (System.Threading.Thread.Sleep(500); DateTime.Now < start.AddSeconds(3); System.Threading.Thread.Sleep(100))
+                    Assert.Equal(System.Drawing.Color.LightCoral.ToArgb(), ScreenPixel(screen.Width / 2, screen.Height / 4).ToArgb());
                 Assert.True(ProgramHost.WaitFor(() => host.Exited, 20000), "the program did not end");
+                Assert.True(ProgramHost.WaitFor(() => !Application.OpenForms.OfType<IsClosingForm>().Any(), 5000), "the notice stayed");
                 Assert.False(comThread.IsAlive);
                 Assert.False((bool)ProgramHost.Field(host.Form, "StartChargeDetectingRunning"));
                 Assert.False(((System.Threading.Thread)ProgramHost.Field(host.Form, "detectChargerChangeingThread")).IsAlive);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using JalnoNia;
 using Xunit;
@@ -327,7 +328,22 @@ namespace JalnoNia.Tests
                     Assert.True(s.Visible);
                     TextBox port = (TextBox)ProgramHost.Field(s, "ComPortText");
                     Assert.Equal(host.WB.COM.PortName, port.Text);
-                    port.Text = "COM7";
+                    port.Text = "COM9";
+                    ((TextBox)ProgramHost.Field(s, "BaudText")).Text = "abc";
+                });
+                // A Baud that can't be read is told and rejects the whole OK.
+                Settings form = host.WB.Setting;
+                host.Form.BeginInvoke((Action)(() => ((Button)ProgramHost.Field(form, "OkBtn")).PerformClick()));
+                Form box = null;
+                Assert.True(ProgramHost.WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Text == "Settings" && f.Visible)) != null, 10000));
+                box.Invoke((Action)(() => box.Controls.OfType<Button>().First().PerformClick()));
+                host.Invoke(() =>
+                {
+                    Settings s = host.WB.Setting;
+                    Assert.Equal("COM1", host.WB.COM.PortName);
+                    Assert.True(s.Visible);
+                    ((TextBox)ProgramHost.Field(s, "ComPortText")).Text = "COM7";
+                    ((TextBox)ProgramHost.Field(s, "BaudText")).Text = "38400";
                     ((Button)ProgramHost.Field(s, "OkBtn")).PerformClick();
                     Assert.Equal("COM7", host.WB.COM.PortName);
                     Assert.False(s.Visible);
