@@ -59,9 +59,14 @@ def say(text):
 
 
 def main():
+    serve("inverter", run)
+
+
+def serve(name, run):
+    """Runs run(fd, LINK) on this end of a socat pty pair whose other end is LINK (also for sign.py)."""
     if len(sys.argv) != 2:
-        sys.exit("usage: inverter.py LINK")
-    peer = os.path.join(tempfile.mkdtemp(prefix="inverter-"), "inverter")
+        sys.exit("usage: %s.py LINK" % name)
+    peer = os.path.join(tempfile.mkdtemp(prefix=name + "-"), name)
     socat = subprocess.Popen(["socat", "pty,raw,echo=0,link=" + os.path.abspath(sys.argv[1]),
                               "pty,raw,echo=0,link=" + peer])
     signal.signal(signal.SIGTERM, lambda *a: sys.exit(0))
