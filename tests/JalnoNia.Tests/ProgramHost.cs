@@ -75,8 +75,11 @@ namespace JalnoNia.Tests
                 try
                 {
                     // The whiteboard (and the link's GUI timers) is made here on the new UI thread,
-                    // so no thread left from an earlier start can make it on its own.
+                    // so no thread left from an earlier start can make it on its own. DoEvents first
+                    // gives the thread its message queue: Mono starts a Windows Forms timer only on a
+                    // thread that has one, so in every start after the first the GUI timer never ticked.
                     ResetSingletons();
+                    Application.DoEvents();
                     WhiteBoard.GetInstance();
                     Form = new global::JalnoNia.JalnoNia();
                     WB = WhiteBoard.GetInstance();
