@@ -1,6 +1,8 @@
 // Stand-in for DirectX.Capture (the DirectShow capture library VideoPanel uses).
-// No camera exists on this machine: Filters lists no video device, so VideoPanel
-// shows only "None" and never builds a Capture; the members are those VideoPanel calls.
+// A plain camera that exists and shows no video: Filters lists one video input device, a
+// Capture built for a device keeps the window its preview is put on (PreviewWindow, null when
+// off) and says on stderr when it is built and when the preview goes on or off.
+// The members are those VideoPanel calls.
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -21,6 +23,11 @@ namespace DirectX.Capture
     {
         private readonly List<Filter> items = new List<Filter>();
 
+        public FilterCollection(params Filter[] filters)
+        {
+            items.AddRange(filters);
+        }
+
         public int Count { get { return items.Count; } }
 
         public Filter this[int index] { get { return items[index]; } }
@@ -28,19 +35,31 @@ namespace DirectX.Capture
 
     public class Filters
     {
-        public FilterCollection VideoInputDevices = new FilterCollection();
+        public FilterCollection VideoInputDevices = new FilterCollection(new Filter("Stand-in camera"));
     }
 
     public class Capture : IDisposable
     {
         public Filter VideoDevice;
         public Filter AudioDevice;
-        public Control PreviewWindow;
+        private Control previewWindow;
 
         public Capture(Filter videoDevice, Filter audioDevice)
         {
             VideoDevice = videoDevice;
             AudioDevice = audioDevice;
+            Console.Error.WriteLine("DirectX.Capture stand-in: capture on " + (videoDevice == null ? "no video device" : videoDevice.Name));
+        }
+
+        public Control PreviewWindow
+        {
+            get { return previewWindow; }
+            set
+            {
+                if (value != previewWindow)
+                    Console.Error.WriteLine("DirectX.Capture stand-in: preview " + (value == null ? "off" : "on " + value.Name));
+                previewWindow = value;
+            }
         }
 
         public void Stop()
