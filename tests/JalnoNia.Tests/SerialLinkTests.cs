@@ -50,15 +50,15 @@ namespace JalnoNia.Tests
             {
                 Buttons btn = host.WB.P.getWindow(21).getBtn(3);
                 host.Invoke(() => btn.MouseDownFunction(1));
-                Assert.True(card.WaitLine("D 5 : 1 0 0 0 0 0 0 0", 3000));
+                Assert.True(card.WaitLine("D 7 : 1 0 0 0 0 0 0 0", 3000));
                 host.Invoke(() => btn.MouseUpFunction());
                 card.Clear();
-                Assert.True(card.WaitLine("D 5 : 0 0 0 0 0 0 0 0", 3000));
+                Assert.True(card.WaitLine("D 7 : 0 0 0 0 0 0 0 0", 3000));
 
                 CValueTextImg vti = host.WB.P.getWindow(21).getValueTextImg(1);
-                Assert.True(card.WaitLine("D 6 : 20 0 0 0 0 0 0 0", 3000));
+                Assert.True(card.WaitLine("D 8 : 20 0 0 0 0 0 0 0", 3000));
                 host.Invoke(() => ProgramHost.Call(vti, "cInc_Click", vti, EventArgs.Empty));
-                Assert.True(card.WaitLine("D 6 : 25 0 0 0 0 0 0 0", 3000));
+                Assert.True(card.WaitLine("D 8 : 25 0 0 0 0 0 0 0", 3000));
             }
         }
 
@@ -149,13 +149,13 @@ namespace JalnoNia.Tests
             using (Card card = Card.Start())
             using (ProgramHost host = ProgramHost.Start(null, Ini(priority: priority)))
             {
-                // Node 6 is sent by the panel (the ValueTextImage starts at 20); the card sends 99.
-                Assert.True(host.WB.getAktivaUt(6));
-                card.Send("6 1 99");
+                // Node 8 is sent by the panel (the ValueTextImage starts at 20); the card sends 99.
+                Assert.True(host.WB.getAktivaUt(8));
+                card.Send("8 1 99");
                 card.Send("3 2 200");
                 Assert.True(ProgramHost.WaitFor(() => host.WB.getInData(3, 2) == 200, 5000));
-                Assert.Equal(expected, host.WB.getInData(6, 1));
-                Assert.Equal(20, host.WB.getUtData(6, 1));
+                Assert.Equal(expected, host.WB.getInData(8, 1));
+                Assert.Equal(20, host.WB.getUtData(8, 1));
             }
         }
 
@@ -177,7 +177,7 @@ namespace JalnoNia.Tests
 
                     File.WriteAllText(acLine, "1");
                     Assert.True(card.WaitLine("P 0", 5000));
-                    Assert.True(card.WaitLine("D 6 : 20 0 0 0 0 0 0 0", 3000));
+                    Assert.True(card.WaitLine("D 8 : 20 0 0 0 0 0 0 0", 3000));
                 }
             }
             finally
