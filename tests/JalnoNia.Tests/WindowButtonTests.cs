@@ -420,5 +420,45 @@ namespace JalnoNia.Tests
                 });
             }
         }
+
+        [Fact]
+        public void ValdatorRunsRampInToItsEndAndAutoOffStopsItMidway()
+        {
+            // AUTO IN (24) and AUTO OFF (20) are console button codes on node 1 port 1.
+            string layout = "<?xml version=\"1.0\" encoding=\"utf-8\"?><Project><ProjectName>T</ProjectName><Startsida>1</Startsida>" +
+                Win(1, Btn(1, "B_CLICK", Out(1, 1, 24)) + Btn(2, "B_CLICK", Out(1, 1, 20)) +
+                       "<ValdatorAutoSettings><VALDATORNr>1</VALDATORNr></ValdatorAutoSettings>") + "</Project>";
+            using (ProgramHost host = ProgramHost.Start(layout))
+            {
+                Func<byte, byte, byte> ut = (id, port) => host.WB.getUtData(id, port);
+                // The button is held until the program's own input poll has run the sequence.
+                Action<int, Func<bool>> hold = (nr, until) =>
+                {
+                    host.Invoke(() => Down(B(host, nr)));
+                    Assert.True(ProgramHost.WaitFor(until, 3000), "node 5: " + ut(5, 1) + " " + ut(5, 2));
+                    host.Invoke(() => Up(B(host, nr)));
+                };
+                SetIn(host, 21, 3, 20);                     // implement RAMP
+                SetIn(host, 2, 2, 1);                       // ramp in for 1 s
+                hold(1, () => ut(5, 1) == 2);               // step code: RAMP in
+                // Step 1 raises the ramp and waits for the top position.
+                Assert.True(ProgramHost.WaitFor(() => ut(5, 2) == 1 && ut(5, 4) == 1 && ut(6, 5) == 1, 2000));
+                SetIn(host, 19, 5, 1);
+                Assert.True(ProgramHost.WaitFor(() => ut(5, 2) == 2 && ut(6, 2) == 1, 4000));   // after the 2 s filter
+                Assert.Equal(0, ut(5, 4));
+                Assert.True(ProgramHost.WaitFor(() => ut(5, 1) == 0 && ut(5, 2) == 0 && ut(6, 2) == 0, 3000));
+                Assert.True(host.WB.getAktivaUt(5) && host.WB.getAktivaUt(6));
+
+                SetIn(host, 19, 5, 0);
+                hold(1, () => ut(5, 2) == 1 && ut(5, 4) == 1);
+                hold(2, () => ut(5, 1) == 0);
+                Assert.Equal(0, ut(5, 2));
+                Assert.Equal(0, ut(5, 4));
+                SetIn(host, 19, 5, 1);                      // the stopped sequence does not go on
+                System.Threading.Thread.Sleep(2600);
+                Assert.Equal(0, ut(6, 2));
+                Assert.Equal(0, ut(5, 1));
+            }
+        }
     }
 }
