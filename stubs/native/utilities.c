@@ -13,6 +13,7 @@
  * per node).
  */
 #include <pthread.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
@@ -250,12 +251,14 @@ int CANTimeSinceUpdate(unsigned int busIndex, unsigned int ID, unsigned int *tim
     return heard;
 }
 
-/* Backlight PWM: no backlight exists here, the library keeps the settings per index. */
+/* Backlight PWM: no backlight exists here, the library keeps the settings per index and
+ * tells each duty cycle set on stderr. */
 int PWMSetDutyCycle(unsigned int index, unsigned int *dutyCycle)
 {
     if (index >= 4 || dutyCycle == NULL) return 0;
     pthread_mutex_lock(&lock);
     pwmDutyCycle[index] = *dutyCycle;
+    fprintf(stderr, "utilities stand-in: PWM %u duty cycle %u of period %u\n", index, pwmDutyCycle[index], pwmPeriod[index]);
     pthread_mutex_unlock(&lock);
     return 1;
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Media;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using JalnoNia;
@@ -11,7 +12,8 @@ namespace JalnoNia.Tests
 {
     /// <summary>
     /// Device services through the coredll stand-in (libcoredll.so beside the exe) and the ALSA
-    /// null sink: charger detection, setting the clock, a button sound.
+    /// null sink: charger detection, setting the clock, a button sound; the backlight through the
+    /// utilities stand-in (libutilities.so).
     /// </summary>
     public class DeviceTests
     {
@@ -96,6 +98,43 @@ namespace JalnoNia.Tests
                 // The same call the sound thread made: true when the file loads and the device plays it.
                 Assert.True(WhiteBoard.Sound.Play(wav));
             }
+        }
+
+        [DllImport("libc")] private static extern int dup(int fd);
+        [DllImport("libc")] private static extern int dup2(int fd, int fd2);
+        [DllImport("libc")] private static extern int open(string path, int flags, int mode);
+        [DllImport("libc")] private static extern int close(int fd);
+
+        [Fact]
+        public void BacklightPressSetsItsPercentAsTheDutyCycle()
+        {
+            string layout = "<?xml version=\"1.0\" encoding=\"utf-8\"?><Project><ProjectName>T</ProjectName><Startsida>1</Startsida>" +
+                "<Window><WinID>1</WinID><WinName>W1</WinName><BacklightBtn><BacklightBtnNr>1</BacklightBtnNr><BtnName>Dim</BtnName>" +
+                "<Img>button.png</Img><BacklightPercent>30</BacklightPercent><X>10</X><Y>10</Y><Width>100</Width><Height>40</Height>" +
+                "</BacklightBtn></Window></Project>";
+            string told = Path.Combine(ProgramHost.ExeDir, "stderr.txt");
+            using (ProgramHost host = ProgramHost.Start(layout))
+            {
+                CBacklightButton button = host.Invoke(() => host.WB.P.getWindow(1).getBackLightButtonBtn(1));
+                MouseEventArgs at = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+                // The stand-in tells the duty cycle on stderr: the process's stderr goes to a file
+                // for the press (O_WRONLY | O_CREAT | O_TRUNC, mode 0644).
+                int saved = dup(2), file = open(told, 577, 420);
+                dup2(file, 2);
+                close(file);
+                try
+                {
+                    host.Invoke(() => ProgramHost.Call(button, "OnMouseDown", at));
+                }
+                finally
+                {
+                    dup2(saved, 2);
+                    close(saved);
+                }
+                host.Invoke(() => ProgramHost.Call(button, "OnMouseUp", at));
+                Assert.Contains("utilities stand-in: PWM 1 duty cycle 30 of period 100", File.ReadAllText(told));
+            }
+            File.Delete(told);
         }
     }
 }
