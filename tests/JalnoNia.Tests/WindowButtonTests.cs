@@ -431,16 +431,18 @@ namespace JalnoNia.Tests
             using (ProgramHost host = ProgramHost.Start(layout))
             {
                 Func<byte, byte, byte> ut = (id, port) => host.WB.getUtData(id, port);
-                // The button is held until the program's own input poll has run the sequence.
-                Action<int, Func<bool>> hold = (nr, until) =>
+                // Held over one run of the link's input poll (called here, as SetIn does).
+                Action<int> press = nr => host.Invoke(() =>
                 {
-                    host.Invoke(() => Down(B(host, nr)));
-                    Assert.True(ProgramHost.WaitFor(until, 3000), "node 5: " + ut(5, 1) + " " + ut(5, 2));
-                    host.Invoke(() => Up(B(host, nr)));
-                };
+                    Down(B(host, nr));
+                    host.WB.COM.OnInDataChanged(new bool[25]);
+                    Up(B(host, nr));
+                    host.WB.COM.OnInDataChanged(new bool[25]);
+                });
                 SetIn(host, 21, 3, 20);                     // implement RAMP
                 SetIn(host, 2, 2, 1);                       // ramp in for 1 s
-                hold(1, () => ut(5, 1) == 2);               // step code: RAMP in
+                press(1);
+                Assert.Equal(2, ut(5, 1));                  // step code: RAMP in
                 // Step 1 raises the ramp and waits for the top position.
                 Assert.True(ProgramHost.WaitFor(() => ut(5, 2) == 1 && ut(5, 4) == 1 && ut(6, 5) == 1, 2000));
                 SetIn(host, 19, 5, 1);
@@ -450,8 +452,10 @@ namespace JalnoNia.Tests
                 Assert.True(host.WB.getAktivaUt(5) && host.WB.getAktivaUt(6));
 
                 SetIn(host, 19, 5, 0);
-                hold(1, () => ut(5, 2) == 1 && ut(5, 4) == 1);
-                hold(2, () => ut(5, 1) == 0);
+                press(1);
+                Assert.True(ProgramHost.WaitFor(() => ut(5, 2) == 1 && ut(5, 4) == 1, 2000));
+                press(2);
+                Assert.Equal(0, ut(5, 1));
                 Assert.Equal(0, ut(5, 2));
                 Assert.Equal(0, ut(5, 4));
                 SetIn(host, 19, 5, 1);                      // the stopped sequence does not go on
