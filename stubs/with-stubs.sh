@@ -5,6 +5,9 @@
 # - a virtual X display (xvfb-run) with matchbox-window-manager: without a window manager the
 #   form is never activated, so the start page would not open;
 # - MONO_IOMAP=all: the code joins paths with backslashes;
+# - MONO_WINFORMS_XIM_STYLE=disabled: no X input method (none is needed here); with one, Mono's
+#   event loops pass every event through libX11's XFilterEvent, which now and then crashed the
+#   test process (SIGSEGV) with its many GUI threads (each program's splash and main form);
 # - ALSA_CONFIG_PATH=asoundrc (beside the exe): no sound card here, ALSA's default device is a
 #   null sink, so the program's sounds play silently;
 # - LD_PRELOAD of winpaths.so (backslash paths for image files), ptyshim.so (serial ports
@@ -15,6 +18,7 @@ STUBS_EXE_DIR=$(cd "$1" && pwd)
 shift
 export STUBS_EXE_DIR
 export MONO_IOMAP=all
+export MONO_WINFORMS_XIM_STYLE=disabled
 export ALSA_CONFIG_PATH="$STUBS_EXE_DIR/asoundrc"
 PATH="$(cd "$(dirname "$0")" && pwd)/opener:$PATH"
 export PATH
