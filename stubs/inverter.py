@@ -81,6 +81,16 @@ def serve(name, run):
         socat.wait()
 
 
+def read_into(fd, buf):
+    """Appends what the panel sent to buf; False once socat's end is gone (also for sign.py)."""
+    try:
+        data = os.read(fd, 256)
+    except OSError:
+        data = b""
+    buf.extend(data)
+    return bool(data)
+
+
 def run(fd, link):
     led_on, led_blink = 0, 0
     dc = (0.0, 0.0, 0.0)
@@ -121,13 +131,8 @@ def run(fd, link):
             except (IndexError, ValueError):
                 say("? bad line: " + line.strip())
         if fd in ready:
-            try:
-                data = os.read(fd, 256)
-            except OSError:
-                data = b""
-            if not data:
+            if not read_into(fd, buf):
                 return      # socat's end is gone
-            buf.extend(data)
             # A frame is LEN + 2 bytes summing to 0 mod 256; anything else drops one byte.
             while len(buf) >= 3:
                 n = buf[0] + 2

@@ -21,7 +21,7 @@ It keeps running when its input ends; Ctrl-C or SIGTERM end it and its socat pai
 import os
 import select
 
-import inverter     # its pty pair, start-up and say
+import inverter     # its pty pair, start-up, device reads and say
 
 FRAMES = {1: (127, 127), 2: (191, 63), 3: (126, 126), 4: (223, 31), 5: (125, 125), 6: (190, 62),
           7: (124, 124), 8: (239, 15), 9: (123, 123), 10: (189, 61), 11: (122, 122), 12: (222, 30)}
@@ -71,13 +71,8 @@ def run(fd, link):
                 except ValueError:
                     inverter.say("? N (1..12) | x HEX")
         if fd in ready:
-            try:
-                data = os.read(fd, 256)
-            except OSError:
-                data = b""
-            if not data:
+            if not inverter.read_into(fd, buf):
                 return      # socat's end is gone
-            buf.extend(data)
             for code in codes(buf):
                 if code != shown:
                     shown = code
