@@ -133,17 +133,16 @@ namespace JalnoNia.Tests
             {
                 CBarGraph right = (CBarGraph)Ctl(host, "BG", 1), up = (CBarGraph)Ctl(host, "BG", 2);
                 Cgauge g = (Cgauge)Ctl(host, "Gauge", 1);
+                // Under Mono a late X configure event of an earlier size can undo a new one; the
+                // program's full redraw (about every 360 ms) sets it again, so the sizes are awaited.
+                Func<Func<bool>, bool> shows = c => ProgramHost.WaitFor(() => host.Invoke(c), 2000);
                 Feed(host, 10, 4, 128);
-                host.Invoke(() =>
-                {
-                    Assert.Equal(100, right.Width);
-                    Assert.Equal(100, up.Height);
-                    Assert.Equal(200, up.Top);            // grows upward from the bottom edge at 300
-                });
+                // Up grows upward from the bottom edge at 300.
+                Assert.True(shows(() => right.Width == 100 && up.Height == 100 && up.Top == 200));
                 Feed(host, 10, 4, 255);
-                host.Invoke(() => { Assert.Equal(200, right.Width); Assert.Equal(100, up.Top); });
+                Assert.True(shows(() => right.Width == 200 && up.Top == 100));
                 Feed(host, 10, 4, 0);
-                host.Invoke(() => Assert.Equal(0, right.Width));
+                Assert.True(shows(() => right.Width == 0));
 
                 // Under Mono the gauge's own new Bitmap(AppPath + "\\" + name) fails (libgdiplus gets the
                 // backslash path unmapped by MONO_IOMAP), so the

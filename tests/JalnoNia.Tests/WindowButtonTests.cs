@@ -333,10 +333,13 @@ namespace JalnoNia.Tests
                 });
                 // A Baud that can't be read is told and rejects the whole OK.
                 Settings form = host.WB.Setting;
-                host.Form.BeginInvoke((Action)(() => ((Button)ProgramHost.Field(form, "OkBtn")).PerformClick()));
+                IAsyncResult ok = host.Form.BeginInvoke((Action)(() => ((Button)ProgramHost.Field(form, "OkBtn")).PerformClick()));
                 Form box = null;
                 Assert.True(ProgramHost.WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Text == "Settings" && f.Visible)) != null, 10000));
                 box.Invoke((Action)(() => box.Controls.OfType<Button>().First().PerformClick()));
+                // The box's own message loop must have ended before exit runs: an exit run inside
+                // it would end only that loop.
+                Assert.True(ok.AsyncWaitHandle.WaitOne(10000));
                 host.Invoke(() =>
                 {
                     Settings s = host.WB.Setting;
