@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using JalnoNia;
@@ -26,10 +24,11 @@ namespace JalnoNia.Tests
         }
 
         /// <summary>Runs body with the sign stand-in and the program; CEvnetor's thread is stopped before the sign goes.</summary>
-        static void Run(string layout, Action<ProgramHost, Sign> body)
+        static void Run(string layout, Action<ProgramHost, SerialLinkTests.Card> body)
         {
             Environment.SetEnvironmentVariable("JALNONIA_CAN_PORT", "47190");
-            using (Sign sign = new Sign())
+            string com1 = Path.Combine(Directory.GetCurrentDirectory(), "COM1");
+            using (SerialLinkTests.Card sign = SerialLinkTests.Card.Run("sign.py", "\"" + com1 + "\"", "sign stand-in on " + com1))
             {
                 ProgramHost host = ProgramHost.Start(layout, ProgramHost.Ini("CAN1"));
                 try { body(host, sign); }
@@ -54,6 +53,7 @@ namespace JalnoNia.Tests
                 Assert.True(ProgramHost.WaitFor(() => host.WB.getUtData(2, 2) == 1, 3000));
 
                 // The sign shows another code: the panel reports it, then asks for code 1 again.
+                sign.Clear();
                 sign.Send("3");
                 Assert.True(ProgramHost.WaitFor(() => host.WB.getUtData(2, 2) == 3, 3000));
                 Assert.True(sign.WaitLine("SHOW 1", 5000));
@@ -80,54 +80,6 @@ namespace JalnoNia.Tests
                 sign.Send("x 1f1f1f1f1f3f3f3f3f3f");
                 Assert.True(ProgramHost.WaitFor(() => host.WB.getUtData(2, 2) == 2, 3000));
             });
-        }
-
-        /// <summary>The sign stand-in process: lines to its input, lines it prints.</summary>
-        sealed class Sign : IDisposable
-        {
-            readonly Process p = new Process();
-            readonly List<string> lines = new List<string>();
-            int seen;
-
-            public Sign()
-            {
-                string script = Path.GetFullPath(Path.Combine(ProgramHost.ExeDir, "..", "..", "..", "..", "..", "stubs", "sign.py"));
-                p.StartInfo = new ProcessStartInfo("python3", "-u \"" + script + "\" \"" + Path.Combine(Directory.GetCurrentDirectory(), "COM1") + "\"")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                };
-                p.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-                p.Start();
-                p.BeginOutputReadLine();
-                Assert.True(WaitLine("sign stand-in on " + Path.Combine(Directory.GetCurrentDirectory(), "COM1"), 5000), "the sign stand-in did not start");
-            }
-
-            public void Send(string line)
-            {
-                p.StandardInput.WriteLine(line);
-                p.StandardInput.Flush();
-            }
-
-            /// <summary>Waits for this line printed after the last one waited for.</summary>
-            public bool WaitLine(string line, int ms)
-            {
-                return ProgramHost.WaitFor(() =>
-                {
-                    lock (lines)
-                        for (int i = seen; i < lines.Count; i++)
-                            if (lines[i] == line) { seen = i + 1; return true; }
-                    return false;
-                }, ms);
-            }
-
-            public void Dispose()
-            {
-                // SIGTERM, so the sign stops its socat and the COM1 link goes.
-                Process.Start("kill", p.Id.ToString()).WaitForExit();
-                p.WaitForExit(5000);
-            }
         }
     }
 }

@@ -222,7 +222,10 @@ namespace JalnoNia.Tests
             return string.Concat(b.Select(x => x.ToString("x2")));
         }
 
-        /// <summary>The card stand-in process: lines to its input, lines it prints.</summary>
+        /// <summary>
+        /// The card stand-in process (or another stand-in of stubs/ run the same way, the sign):
+        /// lines to its input, lines it prints.
+        /// </summary>
         internal sealed class Card : IDisposable
         {
             private Process p;
@@ -230,11 +233,17 @@ namespace JalnoNia.Tests
 
             public static Card Start(int passkey = 0)
             {
-                string script = Path.GetFullPath(Path.Combine(ProgramHost.ExeDir, "..", "..", "..", "..", "..", "stubs", "card.py"));
                 string link = Path.Combine(Directory.GetCurrentDirectory(), "COM1");
+                return Run("card.py", "--link \"" + link + "\" --passkey " + passkey, "READY");
+            }
+
+            /// <summary>Starts stubs/SCRIPT with these arguments and waits until it prints ready.</summary>
+            public static Card Run(string script, string args, string ready)
+            {
+                string path = Path.GetFullPath(Path.Combine(ProgramHost.ExeDir, "..", "..", "..", "..", "..", "stubs", script));
                 Card c = new Card();
                 c.p = new Process();
-                c.p.StartInfo = new ProcessStartInfo("python3", "\"" + script + "\" --link \"" + link + "\" --passkey " + passkey)
+                c.p.StartInfo = new ProcessStartInfo("python3", "\"" + path + "\" " + args)
                 {
                     UseShellExecute = false,
                     RedirectStandardInput = true,
@@ -243,7 +252,7 @@ namespace JalnoNia.Tests
                 c.p.OutputDataReceived += (s, e) => { if (e.Data != null) lock (c.lines) c.lines.Add(e.Data); };
                 c.p.Start();
                 c.p.BeginOutputReadLine();
-                Assert.True(c.WaitLine("READY", 5000), "the card stand-in did not start");
+                Assert.True(c.WaitLine(ready, 5000), "the " + script + " stand-in did not start");
                 return c;
             }
 
@@ -272,7 +281,7 @@ namespace JalnoNia.Tests
             {
                 try
                 {
-                    // SIGTERM, so the card stops its socat and removes the links.
+                    // SIGTERM, so the stand-in stops its socat and removes the links.
                     Process.Start("kill", p.Id.ToString()).WaitForExit();
                     p.WaitForExit(5000);
                 }
