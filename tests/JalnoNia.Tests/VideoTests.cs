@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using DirectShowNETCF.Camera.AMCamera;
 using DirectX.Capture;
@@ -89,6 +90,17 @@ namespace JalnoNia.Tests
                     show.PerformClick();
                     Assert.Null(chosen.PreviewWindow);
                 });
+
+                // A click makes the panel fill window 25, the next puts it back at its place from the
+                // layout, as the display has it, and so on.
+                Windows window = host.Invoke(() => { host.WB.P.ShowWindow(25); return host.WB.P.getWindow(25); });
+                VideoPanel p = host.Invoke(() => window.getVideoPanel(1));
+                Func<Point> place = () => host.Invoke(() => p.PointToScreen(Point.Empty) - (Size)window.PointToScreen(Point.Empty));
+                foreach (Point expected in new[] { Point.Empty, new Point(340, 60), Point.Empty, new Point(340, 60) })
+                {
+                    host.Invoke(() => ProgramHost.Call(p, "OnClick", EventArgs.Empty));
+                    Assert.True(ProgramHost.WaitFor(() => place() == expected, 2000), "the panel is at " + place() + ", not " + expected);
+                }
             }
         }
     }

@@ -325,6 +325,8 @@ namespace JalnoNia.VideoComponent
                 {
                     fullscreen = false;
                     this.Dock = DockStyle.None;
+                    // Mono puts back the bounds without moving the native window; a new handle is made at them.
+                    this.RecreateHandle();
                 }
                 else
                 {
