@@ -263,6 +263,16 @@ namespace JalnoNia
         {
             // Runs before base.Dispose so that it happens while the form's fields still exist.
             StopDeviceStatusThread();
+            if (disposing)
+            {
+                if (WB != null)
+                {
+                    WB.COM.InDataChanged -= WB_InChanged;
+                    WB.COM.ComStatusChanged -= COM_ComStatusChanged;
+                }
+                if (components != null)
+                    components.Dispose();
+            }
             base.Dispose(disposing);
         }
 
