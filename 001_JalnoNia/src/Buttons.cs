@@ -574,7 +574,10 @@ namespace JalnoNia
                             // A failed group resets bOK so the next group is judged on its own
                             // rows.
                             if (!bOK)
+                            {
                                 bOK = true;
+                                bAndOperand = false;
+                            }
                             else
                                 if (bAndOperand)
                                     return bOK;
