@@ -93,9 +93,9 @@ namespace JalnoNia
 				{
 					if(GetNewData())
 					{
-						// This hands over the array itself, not a copy, so the clearing at the end
-						// of each loop pass also clears what the whiteboard sees.
-						WB.COM.nyIndataID = UpdatedIDs;
+						// This hands over a copy of the array, so the clearing at the end of each
+						// loop pass does not clear what the whiteboard sees.
+						WB.COM.nyIndataID = (bool[])UpdatedIDs.Clone();
 						
 						WB.COM.NyIndataFinns = true;	//Tell there are new Data
 						WB.COM.WatchDog.Indata_IS_ALIVE();
@@ -130,7 +130,7 @@ namespace JalnoNia
 			}
 			catch(Exception ex)
 			{
-				if(ex.Message != "ThreadAbortException")
+				if(!(ex is ThreadAbortException))
 					MessageBox.Show("CANCOM_CAN_ThreadCode "+ex.Message);
 			}
 		}
