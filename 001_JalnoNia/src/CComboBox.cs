@@ -379,7 +379,10 @@ namespace JalnoNia
             try
             {
                 if (pos == 0)
+                {
                     messageText_index = 0;
+                    Array.Clear(messageText, 0, messageText.Length);
+                }
 
                 if (pos >= 0 && pos <= 255)
                     cProduct_In[pos] = mess;
@@ -428,7 +431,10 @@ namespace JalnoNia
             try
             {
                 if (pos == 0)
+                {
                     code_index = 0;
+                    Array.Clear(code, 0, code.Length);
+                }
 
 
                 if (pos >= 0 && pos <= 255)
