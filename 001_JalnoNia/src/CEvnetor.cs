@@ -58,7 +58,15 @@ namespace JalnoNia
 			serialPort1.ReadBufferSize = 4096;
 			serialPort1.WriteBufferSize = 4096;
 
-				if (!serialPort1.IsOpen) serialPort1.Open();			
+			try
+			{
+				if (!serialPort1.IsOpen) serialPort1.Open();
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show("Evnetor COM FEL: " + e.Message);
+				return;
+			}
 
 			while (run)
 			{
@@ -116,7 +124,7 @@ namespace JalnoNia
 					// last recognised code is repeated.
 					this.WB.SetDataToSend(2,2,SkyltIn);
 				}
-				catch (System.TimeoutException) {}
+				catch (Exception) {}
         
 				// Outgoing frames are five bytes long. For even codes the first four bytes differ
 				// from the incoming pattern and only the last byte matches it.
@@ -198,7 +206,7 @@ namespace JalnoNia
 						}
 					}
 				}
-				catch (System.TimeoutException) {};
+				catch (Exception) {};
 				
 				Thread.Sleep(50);
 			} // end while
