@@ -708,6 +708,8 @@ namespace JalnoNia
         {
             if( disposing )
             {
+                StopLog();
+                LogTimer.Dispose();
                 if (components != null) 
                 {
                     components.Dispose();
