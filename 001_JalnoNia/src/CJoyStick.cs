@@ -241,7 +241,7 @@ namespace JalnoNia
 
         /// <summary>
         /// Maps a position in control coordinates to axis values. X grows from left to right. Y is
-        /// flipped so that the bottom gives 0 and the top gives the full span. Positions outside
+        /// flipped so that the bottom gives the lower limit and the top gives the upper limit. Positions outside
         /// the panel snap to the limits.
         /// </summary>
         public void setNewXYValues(int screenPosX, int screenPosY)
@@ -260,7 +260,7 @@ namespace JalnoNia
 
                     float relationX = (float)tmpScreenXPos / (float)Width;
                     if (X_BitMax > X_BitMin)
-                        tmpBitX = (int)((relationX) * (X_BitMax - X_BitMin) + 0.5);
+                        tmpBitX = X_BitMin + (int)((relationX) * (X_BitMax - X_BitMin) + 0.5);
                     else
                         tmpBitX = X_BitMax;
 
@@ -278,7 +278,7 @@ namespace JalnoNia
 
                     float relationY = (float)tmpScreenYPos / (float)Height;
                     if (Y_BitMax > Y_BitMin)
-                        tmpBitY = (int)((relationY) * (Y_BitMax - Y_BitMin) + 0.5);
+                        tmpBitY = Y_BitMin + (int)((relationY) * (Y_BitMax - Y_BitMin) + 0.5);
                     else
                         tmpBitY = Y_BitMax;
 
@@ -414,10 +414,13 @@ namespace JalnoNia
                 {
                     if (Locked)
                     {
-                        // Each move while locked creates and shows another LockedForm, replacing
-                        // the reference in WB.lockedForm.
-                        WB.lockedForm = new LockedForm();
-                        WB.lockedForm.Show();
+                        // A move while locked shows a LockedForm, creating a new one only when
+                        // none is open in WB.lockedForm.
+                        if (WB.lockedForm == null || WB.lockedForm.IsDisposed)
+                        {
+                            WB.lockedForm = new LockedForm();
+                            WB.lockedForm.Show();
+                        }
                     }
                     else
                         if (FreeClick)
@@ -566,8 +569,11 @@ namespace JalnoNia
                 {
                     if (Locked)
                     {
-                        WB.lockedForm = new LockedForm();
-                        WB.lockedForm.Show();
+                        if (WB.lockedForm == null || WB.lockedForm.IsDisposed)
+                        {
+                            WB.lockedForm = new LockedForm();
+                            WB.lockedForm.Show();
+                        }
                     }
                     else
                     {

@@ -558,12 +558,12 @@ namespace JalnoNia
                             }
                         }
                         // The start values are computed after the property loop, so BitMax and
-                        // BitMin are final whatever their order in the file. The result is half
-                        // the span: BitMin 0 and BitMax 255 give 128. Convert.ToInt32 rounds a .5
+                        // BitMin are final whatever their order in the file. The result is the
+                        // middle of the range: BitMin 0 and BitMax 255 give 128. Convert.ToInt32 rounds a .5
                         // result to the nearest even number. Absent tags leave the constructor
                         // values in the formula.
-                        joyStick.X_Value = Convert.ToInt32((((joyStick.X_BitMax - joyStick.X_BitMin) / 2) + 0.5));
-                        joyStick.Y_Value = Convert.ToInt32((((joyStick.Y_BitMax - joyStick.Y_BitMin) / 2) + 0.5));
+                        joyStick.X_Value = joyStick.X_BitMin + Convert.ToInt32((((joyStick.X_BitMax - joyStick.X_BitMin) / 2) + 0.5));
+                        joyStick.Y_Value = joyStick.Y_BitMin + Convert.ToInt32((((joyStick.Y_BitMax - joyStick.Y_BitMin) / 2) + 0.5));
                     }
                 }
             }
