@@ -89,6 +89,7 @@ namespace JalnoNia {
                 startButtonPressed = false;
 
                 if (SequenceStatus != SequenceStatus_t.RUNNING_IN && SequenceStatus != SequenceStatus_t.RUNNING_IN_SHORT) {
+                    this.STOP ();
                     RUN (SequenceStatus_t.RUNNING_IN);
                 }
             }
@@ -890,11 +891,15 @@ namespace JalnoNia {
                 SequenceTimer.Start (Math.Max (WB.getInData (4, 5) * 100, 100));
             }
 
-            // Waits with RAMP UPP on and no timer. The top-position filter moves it to step 2,
-            // which calls STOP.
+            // Waits with RAMP UPP on and no timer, unless the top position is already high. The
+            // top-position filter moves it to step 2, which calls STOP.
             if (SequenceStep == 1) {
                 this.setLastning (false);
                 this.setRampUpp (true);
+
+                if (getToppläge ()) {
+                    SequenceStep = 2;
+                }
             }
 
             if (SequenceStep >= 2) {
