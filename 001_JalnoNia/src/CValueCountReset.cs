@@ -158,8 +158,8 @@ namespace JalnoNia
 				try
 				{
 					cTriggValue = value;
-					// Each assignment adds another subscription; setting TriggValue twice makes
-					// every input change count twice.
+					// The previous subscription is dropped first, so there is only ever one.
+					WB.COM.InDataChanged -= new EventInDataChanged(WB_InChanged);
 					WB.COM.InDataChanged += new EventInDataChanged(WB_InChanged);
 				}
 				catch(Exception e)
@@ -426,6 +426,20 @@ namespace JalnoNia
 			get{return cLarmsida;}
 			set{cLarmsida = value;}
 		}
+		protected override void Dispose(bool disposing)
+		{
+			try
+			{
+				if (WB != null)
+					WB.COM.InDataChanged -= new EventInDataChanged(WB_InChanged);
+			}
+			catch(Exception e)
+			{
+				WB.NotifyAboutError("VCR.Dispose", e.Message);
+			}
+			base.Dispose(disposing);
+		}
+
 		#region Code generated using code wizard
 		private void InitializeComponent()
 		{
@@ -532,7 +546,7 @@ namespace JalnoNia
                 WB.updateWatchdog();
 				this.ResetTimer.Enabled = false;
 				// A release after the reset has fired must not also subtract one.
-				if (ResetToZero == false)
+				if ((ResetToZero == false) && (Locked == false))
 				{
 					// Nothing stops the count going below zero here.
 					Antal -= 1;
