@@ -241,7 +241,7 @@ namespace JalnoNia {
                 try {
                     // With averaging on, the incoming value is ignored and cValue is taken from
                     // the queued samples, clamped to BitMin..BitMax.
-                    if (cMeanValueOf > 1) if (getMeanValueToDecimal() <= BitMin) cValue = Convert.ToByte(BitMin);
+                    if (cMeanValueOf > 99) if (getMeanValueToDecimal() <= BitMin) cValue = Convert.ToByte(BitMin);
                         else if (getMeanValueToDecimal() >= BitMax) cValue = Convert.ToByte(BitMax);
                             else cValue = getMeanValueToNearestByte();
                     else {
@@ -288,7 +288,7 @@ namespace JalnoNia {
                 // stays 0 when the bit range is empty.
                 if ((BitMax - BitMin) != 0) steg = (Decimal)(ValueMax - ValueMin) / (Decimal)(BitMax - BitMin);
                 debug = 1;
-                if (cMeanValueOf > 1) {
+                if (cMeanValueOf > 99) {
                     debug = 2;
                     if (BitMax > BitMin) {
                         debug = 3;
@@ -299,8 +299,8 @@ namespace JalnoNia {
                     }
                     if (BitMax < BitMin) {
                         debug = 5;
-                        if (getMeanValueToDecimal() >= BitMin) cText2.Text = Convert.ToString(ValueMax);
-                        else if (getMeanValueToDecimal() <= BitMax) cText2.Text = Convert.ToString(ValueMin);
+                        if (getMeanValueToDecimal() >= BitMin) cText2.Text = Convert.ToString(ValueMin);
+                        else if (getMeanValueToDecimal() <= BitMax) cText2.Text = Convert.ToString(ValueMax);
                             else cText2.Text = Convert.ToString(Convert.ToInt32(ValueMax + steg * (getMeanValueToDecimal() - BitMax)));
                         debug = 6;
                     }
