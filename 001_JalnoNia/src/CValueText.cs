@@ -301,11 +301,11 @@ namespace JalnoNia
                     // With averaging on, the incoming byte is ignored. cValue becomes the queue
                     // mean clamped to [BitMin, BitMax], so it only changes as the timer fills the
                     // queue.
-                    if (cMeanValueOf > 1)
-                        if (getMeanValueToDecimal() <= BitMin)
+                    if (cMeanValueOf > 99)
+                        if (BitMax >= BitMin ? getMeanValueToDecimal() <= BitMin : getMeanValueToDecimal() >= BitMin)
                             cValue = Convert.ToByte(BitMin);
                         else
-                            if (getMeanValueToDecimal() >= BitMax)
+                            if (BitMax >= BitMin ? getMeanValueToDecimal() >= BitMax : getMeanValueToDecimal() <= BitMax)
                                 cValue = Convert.ToByte(BitMax);
                             else
                                 cValue = getMeanValueToNearestByte();
@@ -371,17 +371,17 @@ namespace JalnoNia
                     steg = Convert.ToDecimal(ValueMax - ValueMin) / Convert.ToDecimal(BitMax - BitMin);
                 debug = 1;
 
-                if (cMeanValueOf > 1)
+                if (cMeanValueOf > 99)
                 {
                     debug = 2;
-                    if (getMeanValueToDecimal() <= BitMin)
+                    if (BitMax >= BitMin ? getMeanValueToDecimal() <= BitMin : getMeanValueToDecimal() >= BitMin)
                         cText2.Text = Convert.ToString(ValueMin);
                     else 
-                    if (getMeanValueToDecimal() >= BitMax)
+                    if (BitMax >= BitMin ? getMeanValueToDecimal() >= BitMax : getMeanValueToDecimal() <= BitMax)
                         cText2.Text = Convert.ToString(ValueMax);
                     else
-                    cText2.Text = Convert.ToString(Convert.ToInt32( // Visad text = medelvärdet gånger steget
-                                        Math.Round((getMeanValueToDecimal()) * steg)));
+                    cText2.Text = Convert.ToString(Convert.ToInt32( // Visad text = ValueMin plus medelvärdets avstånd från BitMin gånger steget
+                                        Math.Round(ValueMin + (getMeanValueToDecimal() - BitMin) * steg)));
                     debug = 3;
                 }
                 else
