@@ -625,6 +625,13 @@ namespace JalnoNia
             }
         }
 
+        private long TriggTicks()
+        {
+            return TriggvalueTimmar * TimeSpan.TicksPerHour +
+                TriggvalueMinuter * TimeSpan.TicksPerMinute +
+                TriggvalueSekunder * TimeSpan.TicksPerSecond;
+        }
+
         public void ChechIfLarmPageShouldTrigger()
         {
             try
@@ -634,12 +641,9 @@ namespace JalnoNia
                 {
                     if (IncCount == true)
                     {
-                        // Each field is compared separately, not as one total duration, e.g.
-                        // trigger 1:30:00 is not met at 2:10:00 because 30 > 10. Hours uses the
-                        // 0-23 component, not TotalHours.
-                        if (TriggvalueTimmar <= TotalTid.Hours &&
-                            TriggvalueMinuter <= TotalTid.Minutes &&
-                            TriggvalueSekunder <= TotalTid.Seconds)
+                        // The trigger is compared as one total duration, e.g. trigger 1:30:00 is
+                        // met at 2:10:00, and hours beyond 24 are included.
+                        if (TotalTid.Ticks >= TriggTicks())
                         {
                             if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null && isTriggerd == false)
                                 WB.P.ShowWindow(Larmsida);
@@ -660,9 +664,8 @@ namespace JalnoNia
 
                     if (IncCount == false)
                     {
-                        if (TriggvalueTimmar >= TotalTid.Hours &&
-                            TriggvalueMinuter >= TotalTid.Minutes &&
-                            TriggvalueSekunder >= TotalTid.Seconds)
+                        // Whole seconds, as shown: counting down stops short of zero.
+                        if (TriggTicks() / TimeSpan.TicksPerSecond >= (long)TotalTid.TotalSeconds)
                         {
                             if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null && isTriggerd == false)
                                 WB.P.ShowWindow(Larmsida);
@@ -691,12 +694,10 @@ namespace JalnoNia
                 {
                     if (IncCount == true)
                     {
-                        if (TriggvalueTimmar <=TotalTid.Hours &&
-                            TriggvalueMinuter <= TotalTid.Minutes &&
-                            TriggvalueSekunder <= TotalTid.Seconds)
+                        if (TotalTid.Ticks >= TriggTicks())
                         {
-                            // Unlike the other checks, this branch ignores isTriggerd so the page
-                            // reopens on each interval.
+                            // Unlike ChechIfLarmPageShouldTrigger, the timer ignores isTriggerd so
+                            // the page reopens on each interval.
                             if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
                                 WB.P.ShowWindow(Larmsida);
                             isTriggerd = true;
@@ -710,11 +711,9 @@ namespace JalnoNia
 
                     if (IncCount == false)
                     {
-                        if (TriggvalueTimmar >= TotalTid.Hours &&
-                            TriggvalueMinuter >= TotalTid.Minutes &&
-                            TriggvalueSekunder >= TotalTid.Seconds)
+                        if (TriggTicks() / TimeSpan.TicksPerSecond >= (long)TotalTid.TotalSeconds)
                         {
-                            if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null && isTriggerd == false)
+                            if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
                                 WB.P.ShowWindow(Larmsida);
                             isTriggerd = true;
                         }
