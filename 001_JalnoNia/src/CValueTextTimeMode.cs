@@ -1290,13 +1290,16 @@ namespace JalnoNia
                 // Minutes since midnight, 0..1439, the same unit as BitValue1 and BitValue2. For
                 // example, 14:35 gives 14*60+35 = 875.
                 value = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
+                bool inNight = BitValue1 >= BitValue2
+                    ? (value >= BitValue1 || value < BitValue2)
+                    : (value >= BitValue1 && value < BitValue2);
                 if (NightMode == false)
                 {
                     // Night runs from BitValue1 (start) across midnight to BitValue2 (end). With
                     // start 1320 (22:00) and end 360 (06:00), 23:30 = 1410 and 02:00 = 120 both
                     // enter night. If the start is earlier than the end, e.g. start 360 and end
-                    // 1320, this OR is true for almost every minute of the day.
-                    if (value >= BitValue1 || value < BitValue2)
+                    // 1320, night is the span within the same day from start to end.
+                    if (inNight)
                     {
                         NightMode = true;
                         // Sends 1 to the output given by NedtrycktID/NedtrycktPort at the start of
@@ -1309,7 +1312,7 @@ namespace JalnoNia
                     // This is the exact complement of the night test above, so each tick leaves
                     // the state unchanged or flips it once. The output is sent only on a change,
                     // not on every tick.
-                    if (value >= BitValue2 && value < BitValue1)
+                    if (!inNight)
                     {
                         NightMode = false;
                         //Normal mode

@@ -268,8 +268,8 @@ namespace JalnoNia.Tests
             Func<int, int, int, string> vttm = (nr, v1, v2) =>
                 "<ValueTextTimeMode><VTTMNr>" + nr + "</VTTMNr><Value1>" + v1 + "</Value1><Value2>" + v2 + "</Value2><Step>10</Step>" +
                 "<NedtrycktID>12</NedtrycktID><NedtrycktPort>" + (2 + nr) + "</NedtrycktPort></ValueTextTimeMode>";
-            // 1: night from 2 min ago to 2 min ahead; 2: night from 2 min ahead round midnight to 2 min ago.
-            string xml = Layout(vttm(1, m(now - 2), m(now + 2)) + vttm(2, m(now + 2), m(now - 2)));
+            // 1: night from 2 min ago to 2 min ahead; 2: night from 2 to 12 min ahead.
+            string xml = Layout(vttm(1, m(now - 2), m(now + 2)) + vttm(2, m(now + 2), m(now + 12)));
             using (ProgramHost host = ProgramHost.Start(xml))
             {
                 CValueTextTimeMode t2 = (CValueTextTimeMode)Ctl(host, "VTTM", 2);
