@@ -176,7 +176,7 @@ namespace JalnoNia
                 try
                 {
                     // The value is stored even when it is 99 or less. DrawValue still uses it to
-                    // choose averaged or raw text once it is above 1.
+                    // choose averaged or raw text once it is above 99.
                     cMeanValueOf = value;
                     // Only values above 99 start sampling. Smaller values leave the timer in
                     // whatever state it already has.
@@ -294,10 +294,10 @@ namespace JalnoNia
             if (ProhibitTimer.Enabled) return;
             try
             {
-                 // A MeanValueOf above 1 shows the queue average; anything else shows the raw
+                 // A MeanValueOf above 99 shows the queue average once it holds a sample; else the raw
                  // value. Rounding follows numberOfDecimals, for example 12.34 with 1 decimal
                  // shows as 12.3.
-                 if (cMeanValueOf > 1)
+                 if (cMeanValueOf > 99 && ValueQueue.Count > 0)
                     cText2.Text = (Math.Round(getMeanValueToDecimal(), numberOfDecimals)).ToString();
                 else
                     cText2.Text = (Math.Round(cValue, numberOfDecimals)).ToString();
