@@ -545,8 +545,7 @@ namespace JalnoNia
             {
                 this.INC = true;		
                 this.Pushed = true;
-                // The value is capped at BitMax when going up and at 0 when going down. BitMin is
-                // not used as a lower limit here.
+                // The value is capped at BitMax when going up and at BitMin when going down.
                 if(!Locked)
                     if(this.BitValue + this.BitStep <= this.BitMax)
                         this.BitValue = Convert.ToByte(this.BitValue + this.BitStep);
@@ -611,10 +610,10 @@ namespace JalnoNia
                 this.Pushed = true;
                 this.INC = false;		
                 if(!Locked)
-                    if(this.BitValue - this.BitStep >= 0)
+                    if(this.BitValue - this.BitStep >= this.BitMin)
                         this.BitValue = Convert.ToByte(BitValue - this.BitStep);
                     else
-                        this.BitValue = 0;
+                        this.BitValue = Convert.ToByte(this.BitMin);
                 else
                 {
                     WB.lockedForm = new LockedForm();
@@ -662,10 +661,10 @@ namespace JalnoNia
                     }
                     else
                     {
-                        if(this.BitValue - this.BitStep >= 0)
+                        if(this.BitValue - this.BitStep >= this.BitMin)
                             this.BitValue = Convert.ToByte(this.BitValue - this.BitStep);
                         else
-                            this.BitValue = 0;
+                            this.BitValue = Convert.ToByte(this.BitMin);
                     }
             }
             catch (Exception exc)
