@@ -536,9 +536,9 @@ namespace JalnoNia
 				{
 					c_BitValue=value;
 					// The previous composed frame is freed before a new clone replaces it. If
-					// neither background is loaded it is not replaced and the method returns
+					// the chosen background is not loaded it stays null and the method returns
 					// early.
-					if(OffScreenBackground!=null)OffScreenBackground.Dispose();
+					if(OffScreenBackground!=null){OnScreenBackground.Image=null;OffScreenBackground.Dispose();OffScreenBackground=null;}
 					
 
 					switch(c_TriggVal)
@@ -551,8 +551,7 @@ namespace JalnoNia
 								if(c_BitValue==c_LarmValue)
 								{
 									// If background 2 is not loaded when the rule matches,
-									// OffScreenBackground stays at the just-disposed image and
-									// drawing goes to the second catch.
+									// OffScreenBackground stays null and nothing is drawn.
 									if(c_background2!=null)OffScreenBackground=(Image)c_background2.Image.Clone();
 								}
 								else if(c_background1!=null)OffScreenBackground=(Image)c_background1.Image.Clone();
