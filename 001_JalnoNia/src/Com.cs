@@ -154,8 +154,8 @@ namespace JalnoNia
             try
             {
                 // The timer is paused during the tick because Application.DoEvents below can pump
-                // another Tick message into this handler. It is re-enabled only at the end of a
-                // tick that completes normally.
+                // another Tick message into this handler. It is re-enabled at the end of the tick,
+                // also when the tick fails.
                 this.UpdateGuiTimer.Enabled = false;
                 this.GUI_Update_All_Counter = (byte)(this.GUI_Update_All_Counter + 1);
                 if (this.NyIndataFinns && (this.ComStatus == E_ComStatus.E_Online))
@@ -190,6 +190,7 @@ namespace JalnoNia
             catch (Exception exception)
             {
                 this.WB.NotifyAboutError("COM.UpdateGuiTimer_Tick", exception.Message);
+                this.UpdateGuiTimer.Enabled = true;
             }
         }
 
