@@ -49,15 +49,17 @@ namespace JalnoNia
                                 catch (Exception err) { WB.NotifyAboutError("Project.LoadWindow->WinID", err.Message); }
                                 break;
                             case "BackColor":
-                                // This case has no try block of its own. A value outside 0 to 255,
-                                // or a BackColor with fewer than three children, goes straight to
-                                // the outer handler. That stops the loading of every Window that
-                                // comes after this one.
-                                R = Convert.ToByte(N.ChildNodes[0].InnerXml);
-                                G = Convert.ToByte(N.ChildNodes[1].InnerXml);
-                                B = Convert.ToByte(N.ChildNodes[2].InnerXml);
-                                if (WinID >= 1 && WinID <= 101 && W[WinID - 1] != null)
-                                    W[WinID - 1].BackColor = Color.FromArgb((int)R, (int)G, (int)B);
+                                // A value outside 0 to 255, or a BackColor with fewer than three
+                                // children, is reported here and loading continues.
+                                try
+                                {
+                                    R = Convert.ToByte(N.ChildNodes[0].InnerXml);
+                                    G = Convert.ToByte(N.ChildNodes[1].InnerXml);
+                                    B = Convert.ToByte(N.ChildNodes[2].InnerXml);
+                                    if (WinID >= 1 && WinID <= 101 && W[WinID - 1] != null)
+                                        W[WinID - 1].BackColor = Color.FromArgb((int)R, (int)G, (int)B);
+                                }
+                                catch (Exception err) { WB.NotifyAboutError("Project.LoadWindow->BackColor", err.Message); }
                                 break;
                             case "WinName":
                                 try

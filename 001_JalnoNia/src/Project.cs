@@ -324,21 +324,25 @@ namespace JalnoNia
 								}
 								break;
 							
-							// This case has no try of its own: a missing child node or a component
-							// outside 0..255 throws out of the loop into the outer handler, which
-							// ends loading of all remaining windows.
 							case "BackColor":
 								// The three child nodes are read in order as red, green and blue,
 								// so <BackColor><r>0</r><g>128</g><b>255</b></BackColor> gives
 								// Color.FromArgb(0,128,255).
-								X = Convert.ToByte(element.ChildNodes[0].InnerXml);
-								Y = Convert.ToByte(element.ChildNodes[1].InnerXml);
-								Z = Convert.ToByte(element.ChildNodes[2].InnerXml);
-								if(WindowID >= 1 && WindowID <= 100 + 1 && W[WindowID-1] != null) 
-									W[WindowID-1].BackColor = Color.FromArgb(X,Y,Z);
-								else
+								try
 								{
-									// WindowID was not valid.
+									X = Convert.ToByte(element.ChildNodes[0].InnerXml);
+									Y = Convert.ToByte(element.ChildNodes[1].InnerXml);
+									Z = Convert.ToByte(element.ChildNodes[2].InnerXml);
+									if(WindowID >= 1 && WindowID <= 100 + 1 && W[WindowID-1] != null) 
+										W[WindowID-1].BackColor = Color.FromArgb(X,Y,Z);
+									else
+									{
+										// WindowID was not valid.
+									}
+								}
+								catch(Exception e)
+								{
+									WB.NotifyAboutError( "Project.LoadWindows->BackColor", e.Message );
 								}
 								break;
 
