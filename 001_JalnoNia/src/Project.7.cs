@@ -61,9 +61,8 @@ namespace JalnoNia
                                 bBaud = true;
                                 break;
                             case "Duplex":
-                                // Any Duplex element sets full duplex; its text is ignored, so
-                                // "HALF" in the file still gives DUPLEX_FULL.
-                                WB.COM.Duplex = DuplexMode.DUPLEX_FULL;
+                                // "HALF" gives half duplex; any other text gives full duplex.
+                                WB.COM.Duplex = (node.InnerXml == "HALF") ? DuplexMode.DUPLEX_HALF : DuplexMode.DUPLEX_FULL;
                                 bDuplex = true;
                                 break;
                             case "LongTimeout":
