@@ -70,7 +70,18 @@ namespace JalnoNia
 					}
 
 					// Checked again so a Stop during the wait does not trigger one last save.
-					if (running) whiteboard.P.SaveComponentValues();
+					if (running)
+					{
+						try
+						{
+							whiteboard.P.SaveComponentValues();
+						}
+						catch (Exception ex)
+						{
+							if (ex is ThreadAbortException) throw;
+							NotifyAboutErrorSettingsSaver("SettingsSaver.Run", ex.Message);
+						}
+					}
 				}
 			}
 			catch (Exception ex)
@@ -92,6 +103,7 @@ namespace JalnoNia
 		/// <param name="error">felmeddelande</param>
 		public void NotifyAboutErrorSettingsSaver(string method, string error) 
 		{
+			whiteboard.NotifyAboutError(method, error);
 		}
 	}
 }
