@@ -37,6 +37,11 @@ namespace JalnoNia.VideoComponent
 			{
 				if(components != null)
 					components.Dispose();
+				if(this.capture != null)
+				{
+					this.capture.Dispose();
+					this.capture = null;
+				}
 			}
 			base.Dispose( disposing );
 		}
@@ -279,8 +284,9 @@ namespace JalnoNia.VideoComponent
                     // Enable the preview
                     this.capture.PreviewWindow = this;
                     this.ShowVideoM.Checked = true;
-                    // This handler is attached again every time preview is turned on, so repeated
-                    // toggles stack duplicate full-view handlers.
+                    // The handler is detached before it is attached, so repeated toggles keep a
+                    // single full-view handler.
+                    capture.PreviewWindow.Click -= new EventHandler(this.VideoPanel_Click);
                     capture.PreviewWindow.Click += new EventHandler(this.VideoPanel_Click);
                 
                 }
