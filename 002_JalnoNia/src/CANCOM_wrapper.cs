@@ -19,8 +19,8 @@ namespace JalnoNia
 		ThreadStart CANCOM_CAN_Delegate;
 
 		/// <summary>
-		/// Indexed by unit ID minus one, so slot 0 is unit 1. This same array instance is handed to
-		/// WB.COM.nyIndataID, so clearing it later also clears what the reader sees.
+		/// Indexed by unit ID minus one, so slot 0 is unit 1. A copy of this array is handed to
+		/// WB.COM.nyIndataID, so clearing it later does not change what the reader sees.
 		/// </summary>
 		bool[] UpdatedIDs = new bool[25];
 		bool[] DebugAktivaIdIn = new bool[25];
@@ -118,7 +118,7 @@ namespace JalnoNia
 					if (GetNewData())
 						{
 						//indata har ändrats..  nyindataID !!
-						WB.COM.nyIndataID = UpdatedIDs;
+						WB.COM.nyIndataID = (bool[])UpdatedIDs.Clone();
 						WB.COM.NyIndataFinns = true;
 						WB.COM.WatchDog.Indata_IS_ALIVE();
 
@@ -152,8 +152,7 @@ namespace JalnoNia
 						Thread.Sleep( 60 ); //ge till lite nåd åt andra..
 						}
 
-					// This clears the array that WB.COM.nyIndataID points to, so a consumer that
-					// reads late after NyIndataFinns sees all false.
+					// This clears the working array only; WB.COM.nyIndataID holds its own copy.
 					for (int i = 0; i < 25; ++i)
 						{
 						UpdatedIDs[i] = false;
