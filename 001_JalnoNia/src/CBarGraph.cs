@@ -213,7 +213,10 @@ namespace JalnoNia
                         {
                             Bild1.Anchor = AnchorStyles.Right;
                             if (TmpData > BitMax)
+                            {
+                                Left = startLEFT;
                                 Width = MaxWidth;
+                            }
                             else if (TmpData <= BitMin)
                                 Width = 0;
                             else
@@ -231,7 +234,10 @@ namespace JalnoNia
                         {
                             Bild1.Anchor = AnchorStyles.Right;
                             if (TmpData < BitMax)
+                            {
+                                Left = startLEFT;
                                 Width = MaxWidth;
+                            }
                             else if (TmpData >= BitMin)
                                 Width = 0;
                             else

@@ -285,6 +285,7 @@ namespace JalnoNia
                                     Bild1.Anchor = AnchorStyles.Right;
                                     if (tmp > BitMax)
                                     {
+                                        this.Left = startLEFT;
                                         this.Width = MaxWidth;
                                     }
                                     else if (tmp <= BitMin)
@@ -308,6 +309,7 @@ namespace JalnoNia
                                     Bild1.Anchor = AnchorStyles.Right;
                                     if (tmp < BitMax)
                                     {
+                                        this.Left = startLEFT;
                                         this.Width = MaxWidth;
                                     }
                                     else if (tmp >= BitMin)
