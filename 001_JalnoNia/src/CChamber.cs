@@ -528,7 +528,10 @@ namespace JalnoNia
                 if (WB.FileExists(AppPath + "\\" + img))
                 {
                     System.Drawing.Bitmap b = new System.Drawing.Bitmap(AppPath + "\\" + img);
+                    System.Drawing.Image old = Image;
                     Image = b;
+                    if (old != null && old != img_aktiv_Marked && old != img_inaktiv_Marked)
+                        old.Dispose();
                     this.Refresh();
                 }
                 else

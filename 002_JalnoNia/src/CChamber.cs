@@ -552,7 +552,10 @@ namespace JalnoNia
                 {
                     Bitmap TempImg;
                     TempImg = new Bitmap(this.AppPath + "\\" + tempimg);
+                    Image oldImg = this.Image;
                     this.Image = TempImg;
+                    if (oldImg != null && oldImg != img_aktiv_Marked && oldImg != img_inaktiv_Marked)
+                        oldImg.Dispose();
                     this.Refresh();
                 }
                 else
