@@ -345,6 +345,7 @@ namespace JalnoNia
                 if (pos == 0)
                 {
                     messageText_index = 0;
+                    Array.Clear(messageText, 0, messageText.Length);
                 }
                 if (pos >= 0 && pos <= 255)
                 {
@@ -411,6 +412,7 @@ namespace JalnoNia
                 if (pos == 0)
                 {
                     code_index = 0;
+                    Array.Clear(code, 0, code.Length);
                 }
                 if (pos >= 0 && pos <= 255)
                 {
