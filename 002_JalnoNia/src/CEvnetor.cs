@@ -151,7 +151,7 @@ namespace JalnoNia
                     // board holds the last confirmed pattern; 0 means none seen yet.
                     WB.SetDataToSend(2, 2, SkyltIn);
                 }
-                catch (TimeoutException)
+                catch (Exception)
                 {
                 }
 
@@ -301,7 +301,7 @@ namespace JalnoNia
                         }
                     }
                 }
-                catch (TimeoutException)
+                catch (Exception)
                 {
                 }
                 #endregion
