@@ -45,6 +45,15 @@ namespace JalnoNia
 
             if (disposing)
             {
+                if (LogTimer != null)
+                {
+                    LogTimer.Enabled = false;
+                    LogTimer.Dispose();
+                }
+                if (streamwriter != null)
+                {
+                    streamwriter.Close();
+                }
                 if (components != null)
                 {
                     components.Dispose();
