@@ -175,8 +175,9 @@ namespace JalnoNia
         try
         {
           cTriggValue = value;
-          // Each assignment adds another subscription, so setting TriggValue twice doubles the
-          // counting per input change.
+          // Any earlier subscription is removed first, so setting TriggValue again keeps a single
+          // handler.
+          WB.COM.InDataChanged -= new EventInDataChanged(WB_InChanged);
           WB.COM.InDataChanged += new EventInDataChanged(WB_InChanged);
         }
         catch (System.Exception exc)
@@ -595,7 +596,7 @@ namespace JalnoNia
         ResetTimer.Enabled = false;
         // A long press already reset the value on the timer, so the decrement is skipped once and
         // the flag is cleared.
-        if (ResetToZero == false)
+        if (ResetToZero == false && this.Locked == false)
         {
           this.Antal = this.Antal - 1;
           cText2.Text = Convert.ToString(Antal);
