@@ -69,8 +69,8 @@ namespace JalnoNia
                 ValueText_Resize(this, EventArgs.Empty); // To locate Text control
                 this.Resize += new EventHandler(ValueText_Resize);
 
-                // These subscriptions are never removed, so WhiteBoard's COM object keeps this
-                // control reachable for as long as it lives.
+                // These subscriptions are removed in Dispose, so WhiteBoard's COM object keeps this
+                // control reachable only until it is disposed.
                 WB.COM.InDataChanged += WB_InChanged;
                 WB.COM.Online += COM_Online;
                 
@@ -83,6 +83,25 @@ namespace JalnoNia
             }
 
         }  // Constructor
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    WB.COM.InDataChanged -= WB_InChanged;
+                    WB.COM.Online -= COM_Online;
+                    MeanTimePullTimer.Dispose();
+                    ProhibitTimer.Dispose();
+                }
+                catch (Exception e)
+                {
+                    WB.NotifyAboutError("ValueText.Dispose", e.Message);
+                }
+            }
+            base.Dispose(disposing);
+        }
 
         /// <summary>
         /// Coming online forces a refresh as if all 25 inputs had changed. WB_InChanged reads only
@@ -370,11 +389,11 @@ namespace JalnoNia
                 {
                     if (cMeanValueOf > 1)
                     {// Use mean value instead
-                        if (getMeanValueToDecimal() <= BitMin)
+                        if (BitMax >= BitMin ? getMeanValueToDecimal() <= BitMin : getMeanValueToDecimal() >= BitMin)
                         {
                             cValue = Convert.ToByte(BitMin);
                         }
-                        else if (getMeanValueToDecimal() >= BitMax)
+                        else if (BitMax >= BitMin ? getMeanValueToDecimal() >= BitMax : getMeanValueToDecimal() <= BitMax)
                         {
                             cValue = Convert.ToByte(BitMax);
                         }
@@ -470,17 +489,17 @@ namespace JalnoNia
                 {
                     Debug = 2;
                     // Mean value is running
-                    if (getMeanValueToDecimal() <= BitMin)
+                    if (BitMax >= BitMin ? getMeanValueToDecimal() <= BitMin : getMeanValueToDecimal() >= BitMin)
                     {
                         cText2.Text = Convert.ToString(ValueMin);
                     }
-                    else if (getMeanValueToDecimal() >= BitMax)
+                    else if (BitMax >= BitMin ? getMeanValueToDecimal() >= BitMax : getMeanValueToDecimal() <= BitMax)
                     {
                         cText2.Text = Convert.ToString(ValueMax);
                     }
                     else
                     {
-                        cText2.Text = Convert.ToString(Convert.ToInt32(Math.Round(getMeanValueToDecimal() * Step)));
+                        cText2.Text = Convert.ToString(Convert.ToInt32(Math.Round((decimal)ValueMax + Step * (getMeanValueToDecimal() - BitMax))));
                     }
                     Debug = 3;
                 }
