@@ -678,7 +678,7 @@ namespace JalnoNia{
 				if(Larmsida >= 0 && WB.P.getWindow(Larmsida) != null){
 					if(IncCount){
 						// om det finns ett larm vill vi testa på
-						if(TriggvalueTimmar <= TotalTid.Hours && TriggvalueMinuter <= TotalTid.Minutes && TriggvalueSekunder <= TotalTid.Seconds){			
+						if(TotalTid.Ticks / TimeSpan.TicksPerSecond >= TriggSekunderTotalt()){			
 							// isTriggerd makes the page show once when the condition becomes true,
 							// not on every tick.
 							if(Larmsida >= 0 && WB.P.getWindow(Larmsida) != null && !isTriggerd){
@@ -699,7 +699,7 @@ namespace JalnoNia{
 					}//om en stämmer
 					if(!IncCount){
 						// om det finns ett larm vill vi testa på
-						if(TriggvalueTimmar >= TotalTid.Hours && TriggvalueMinuter >= TotalTid.Minutes && TriggvalueSekunder >= TotalTid.Seconds){			
+						if(TotalTid.Ticks / TimeSpan.TicksPerSecond <= TriggSekunderTotalt()){			
 							if(Larmsida >= 0 && WB.P.getWindow(Larmsida) != null && !isTriggerd){
 								WB.P.ShowWindow(Larmsida);
 							}
@@ -720,6 +720,9 @@ namespace JalnoNia{
 			}
 
 		}//ChechIfLarmPageShouldTrigger
+		private long TriggSekunderTotalt(){
+			return TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder;
+		}
 		private void LarmTimer_Tick(object sender, System.EventArgs e){
 			try{
 				//Ska öka upp i tiden
@@ -728,7 +731,7 @@ namespace JalnoNia{
 					// condition holds.
 					if(IncCount){
 						// om det finns ett larm vill vi testa på
-						if(TriggvalueTimmar <= TotalTid.Hours && TriggvalueMinuter <= TotalTid.Minutes && TriggvalueSekunder <= TotalTid.Seconds){			
+						if(TotalTid.Ticks / TimeSpan.TicksPerSecond >= TriggSekunderTotalt()){			
 							if(Larmsida >= 0 && WB.P.getWindow(Larmsida) != null){
 								WB.P.ShowWindow(Larmsida);
 							}
@@ -741,8 +744,8 @@ namespace JalnoNia{
 					}//om en stämmer
 					if(!IncCount){
 						// om det finns ett larm vill vi testa på
-						if(TriggvalueTimmar >= TotalTid.Hours && TriggvalueMinuter >= TotalTid.Minutes && TriggvalueSekunder >= TotalTid.Seconds){			
-							if(Larmsida >= 0 && WB.P.getWindow(Larmsida) != null && !isTriggerd){
+						if(TotalTid.Ticks / TimeSpan.TicksPerSecond <= TriggSekunderTotalt()){			
+							if(Larmsida >= 0 && WB.P.getWindow(Larmsida) != null){
 								WB.P.ShowWindow(Larmsida);
 							}
 							isTriggerd = true;
