@@ -1183,9 +1183,8 @@ namespace JalnoNia
                     // Night mode turns on when the clock is at or after the start (BitValue1) or
                     // before the end (BitValue2), so the window may wrap past midnight. Example:
                     // start 1320 (22:00) and end 360 (06:00) give night from 22:00 to 05:59. If
-                    // start is not greater than end, the OR holds for almost every minute of the
-                    // day.
-                    if (time >= BitValue1 || time < BitValue2)
+                    // start is less than end, night is the plain range from start up to end.
+                    if (BitValue1 < BitValue2 ? (time >= BitValue1 && time < BitValue2) : (time >= BitValue1 || time < BitValue2))
                     {
                         NightMode = true;
                         WB.SetDataToSend(NedtrycktID, NedtrycktPort, 1);
@@ -1193,10 +1192,10 @@ namespace JalnoNia
                 }
                 else
                 {
-                    // Night mode turns off only strictly inside the day window [end, start). With
+                    // Night mode turns off only outside the night window, in the day window. With
                     // start 1320 and end 360, that is 06:00 to 21:59. The output is sent only when
                     // the state flips, not on every tick.
-                    if (time >= BitValue2 && time < BitValue1)
+                    if (BitValue1 < BitValue2 ? (time < BitValue1 || time >= BitValue2) : (time >= BitValue2 && time < BitValue1))
                     {
                         NightMode = false;
                         WB.SetDataToSend(NedtrycktID, NedtrycktPort, 0);
