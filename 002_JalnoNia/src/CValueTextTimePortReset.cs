@@ -207,7 +207,11 @@ namespace JalnoNia
         byte TidattSända;
         // Values are capped at 255 because a single byte is sent; for example 300 s sends 255.
         // Convert.ToByte rounds, so 12.6 s sends 13.
-        if (TotalTid.TotalSeconds < (double)byte.MaxValue)
+        if (TotalTid.TotalSeconds < 0)
+        {
+          TidattSända = 0;
+        }
+        else if (TotalTid.TotalSeconds < (double)byte.MaxValue)
         {
           TidattSända = Convert.ToByte(TotalTid.TotalSeconds);
         }
@@ -216,7 +220,11 @@ namespace JalnoNia
           TidattSända = (byte)byte.MaxValue;
         }
         byte TidattSändaMin;
-        if (TotalTid.TotalMinutes < (double)byte.MaxValue)
+        if (TotalTid.TotalMinutes < 0)
+        {
+          TidattSändaMin = 0;
+        }
+        else if (TotalTid.TotalMinutes < (double)byte.MaxValue)
         {
           TidattSändaMin = Convert.ToByte(TotalTid.TotalMinutes);
         }
@@ -253,6 +261,10 @@ namespace JalnoNia
         byte Indata = WB.getInData(IndataID, IndataPort);
         if (Indata >= TriggValue)
         {
+          if (SekundTimer.Enabled == false)
+          {
+            StartaKlockanTicks = DateTime.Now.Ticks;
+          }
           Start();
         }
         else
@@ -641,7 +653,7 @@ namespace JalnoNia
     {
       get
       {
-        return cLarmIntervall;
+        return cLarmIntervall / 1000;
       }
       set
       {
@@ -981,8 +993,8 @@ namespace JalnoNia
 
     /// <summary>
     /// Opens the alarm page once when the time passes the trigger (up) or falls to it (down), and
-    /// starts the repeat timer if one is configured. The comparison is per component, so hours,
-    /// minutes and seconds must each meet their trigger.
+    /// starts the repeat timer if one is configured. Both compare the total time with the trigger
+    /// taken as one time.
     /// </summary>
     public void ChechIfLarmPageShouldTrigger()
     {
@@ -992,8 +1004,7 @@ namespace JalnoNia
         {
           if (IncCount)
           {
-            if (TriggvalueTimmar <= TotalTid.Hours && TriggvalueMinuter <= TotalTid.Minutes
-              && TriggvalueSekunder <= TotalTid.Seconds)
+            if (TotalTid.TotalSeconds >= TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder)
             {
               if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
               {
@@ -1021,8 +1032,7 @@ namespace JalnoNia
           }
           if (!IncCount)
           {
-            if (TriggvalueTimmar >= TotalTid.Hours && TriggvalueMinuter >= TotalTid.Minutes
-              && TriggvalueSekunder >= TotalTid.Seconds)
+            if (TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder >= (long)TotalTid.TotalSeconds)
             {
               if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
               {
@@ -1055,8 +1065,8 @@ namespace JalnoNia
     }
 
     /// <summary>
-    /// Reopens the alarm page every LarmIntervall while the condition holds. In count-down mode the
-    /// isTriggerd check blocks the reopen, because the second-timer has already set it.
+    /// Reopens the alarm page every LarmIntervall while the condition holds, in both count-up and
+    /// count-down mode.
     /// </summary>
     private void LarmTimer_Tick(Object sender, EventArgs e)
     {
@@ -1066,8 +1076,7 @@ namespace JalnoNia
         {
           if (IncCount)
           {
-            if (TriggvalueTimmar <= TotalTid.Hours && TriggvalueMinuter <= TotalTid.Minutes
-              && TriggvalueSekunder <= TotalTid.Seconds)
+            if (TotalTid.TotalSeconds >= TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder)
             {
               if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
               {
@@ -1083,15 +1092,11 @@ namespace JalnoNia
           }
           if (!IncCount)
           {
-            if (TriggvalueTimmar >= TotalTid.Hours && TriggvalueMinuter >= TotalTid.Minutes
-              && TriggvalueSekunder >= TotalTid.Seconds)
+            if (TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder >= (long)TotalTid.TotalSeconds)
             {
               if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
               {
-                if (isTriggerd == false)
-                {
-                  WB.P.ShowWindow(Larmsida);
-                }
+                WB.P.ShowWindow(Larmsida);
               }
               isTriggerd = true;
             }
