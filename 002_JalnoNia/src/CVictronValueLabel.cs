@@ -214,10 +214,9 @@ namespace JalnoNia {
                 return;
             }
             try {
-                // The mean path is taken when MeanValueOf is above 1, but the queue only fills
-                // once it is above 99. For values 2 to 99 the queue stays empty and the mean
-                // divides by zero, which lands in the catch below and shows a message box.
-                if (cMeanValueOf > 1) {
+                // The mean path is taken only while averaging is on (MeanValueOf above 99) and the
+                // queue holds at least one sample. Otherwise the last single value is drawn.
+                if (cMeanValueOf > 99 && ValueQueue.Count > 0) {
                     cText2.Text = Math.Round(getMeanValueToDecimal(), numberOfDecimals).ToString();
                 }
                 else {
