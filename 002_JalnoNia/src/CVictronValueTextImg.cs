@@ -624,7 +624,7 @@ namespace JalnoNia
             }
         }
         /// <summary>
-        /// A single tap steps down and stops at 0, not at BitMin.
+        /// A single tap steps down and stops at BitMin.
         /// </summary>
         protected void cDec_Click(object sender, EventArgs e)
         {
@@ -634,9 +634,9 @@ namespace JalnoNia
                 INC = false;
                 if (!Locked)
                 {
-                    if ((BitValue - BitStep) >= 0)
+                    if ((BitValue - BitStep) >= BitMin)
                         BitValue = Convert.ToByte(BitValue - BitStep);
-                    else BitValue = 0;
+                    else BitValue = Convert.ToByte(BitMin);
                 }
                 else
                 {
@@ -684,9 +684,9 @@ namespace JalnoNia
                     }
                     else
                     {
-                        if ((BitValue - BitStep) >= 0)
+                        if ((BitValue - BitStep) >= BitMin)
                             BitValue = Convert.ToByte(BitValue - BitStep);
-                        else BitValue = 0;
+                        else BitValue = Convert.ToByte(BitMin);
                     }
                 }
             }
