@@ -569,11 +569,12 @@ namespace JalnoNia
 				{
 						c_BitValue = value;
 
-						// The previous frame is disposed on every assignment. A fresh clone of the
-						// chosen background is then drawn on, so the source images never get
-						// needle marks.
-						if(OffScreenBackground!=null)
+						// The previous frame is released on every assignment and disposed once it
+						// is no longer shown. A fresh clone of the chosen background is then drawn
+						// on, so the source images never get needle marks.
+						if(OffScreenBackground!=null && OffScreenBackground!=OnScreenBackground.Image)
 						{OffScreenBackground.Dispose();}
+						OffScreenBackground = null;
 				
 						//Identifiera vilken bakrundsbild som ska visas.
 						switch(c_TriggVal)
@@ -739,7 +740,10 @@ namespace JalnoNia
 					
 					// The picture box shows the drawn frame itself, not a copy. This is why the
 					// next assignment must dispose it only after a replacement is prepared.
+					Image shownBackground = OnScreenBackground.Image;
 					OnScreenBackground.Image = OffScreenBackground;
+					if(shownBackground!=null && shownBackground!=OffScreenBackground)
+						shownBackground.Dispose();
 				}			
 				catch (Exception e)
 				{
