@@ -671,7 +671,7 @@ namespace JalnoNia
                                         {
                                             // This is a linear search for the slot whose code
                                             // equals the chosen product.
-                                            for (; getWindow(iWinID).getComboBox(iComponentID).code[j] != WB.Product_Chosen_A; j++)
+                                            for (; j < getWindow(iWinID).getComboBox(iComponentID).code.Length && getWindow(iWinID).getComboBox(iComponentID).code[j] != WB.Product_Chosen_A; j++)
                                             {
                                                 if (j >= 256)
                                                 {
@@ -681,7 +681,7 @@ namespace JalnoNia
                                             // The displayed text changes only when a matching code
                                             // was found. Otherwise the box keeps the text it
                                             // already had.
-                                            if (getWindow(iWinID).getComboBox(iComponentID).code[j] == WB.Product_Chosen_A)
+                                            if (j < getWindow(iWinID).getComboBox(iComponentID).code.Length && getWindow(iWinID).getComboBox(iComponentID).code[j] == WB.Product_Chosen_A)
                                             {
                                                 // The text comes from the message at the same index
                                                 // as the matching code. This relies on the pairing
@@ -694,14 +694,14 @@ namespace JalnoNia
                                         {
                                             // This is the same search as for type A, against the
                                             // product chosen for type B.
-                                            for (; getWindow(iWinID).getComboBox(iComponentID).code[j] != WB.Product_Chosen_B; j++)
+                                            for (; j < getWindow(iWinID).getComboBox(iComponentID).code.Length && getWindow(iWinID).getComboBox(iComponentID).code[j] != WB.Product_Chosen_B; j++)
                                             {
                                                 if (j >= 256)
                                                 {
                                                     break;
                                                 }
                                             }
-                                            if (getWindow(iWinID).getComboBox(iComponentID).code[j] == WB.Product_Chosen_B)
+                                            if (j < getWindow(iWinID).getComboBox(iComponentID).code.Length && getWindow(iWinID).getComboBox(iComponentID).code[j] == WB.Product_Chosen_B)
                                             {
                                                 getWindow(iWinID).getComboBox(iComponentID).Text = getWindow(iWinID).getComboBox(iComponentID).messageText[j];
                                             }
