@@ -269,7 +269,14 @@ public partial class Project
               }
               case "Duplex":
               {
-                WB.COM.Duplex = DuplexMode.DUPLEX_FULL;
+                if( node.InnerXml == "HALF")
+                {
+                  WB.COM.Duplex = DuplexMode.DUPLEX_HALF;
+                }
+                else
+                {
+                  WB.COM.Duplex = DuplexMode.DUPLEX_FULL;
+                }
                 bDuplexLoaded = true;
                 break;
               }
