@@ -165,7 +165,16 @@ namespace JalnoNia
                     // final save.
                     if (running == true)
                     {
-                        whiteboard.P.SaveComponentValues();
+                        try
+                        {
+                            whiteboard.P.SaveComponentValues();
+                        }
+                        catch (Exception ex)
+                        {
+                            if (ex is ThreadAbortException)
+                                throw;
+                            NotifyAboutErrorSettingsSaver("SettingsSaver.Run", @ex.Message);
+                        }
                     }
 
                 }
@@ -188,6 +197,7 @@ namespace JalnoNia
 
         public void NotifyAboutErrorSettingsSaver(string method, string error)
         {
+            whiteboard.NotifyAboutError(method, error);
         }
 
     }
