@@ -98,6 +98,7 @@ namespace JalnoNia
                 startButtonPressed = false;
                 if (SequenceStatus != SequenceStatus_t.RUNNING_IN && SequenceStatus != SequenceStatus_t.RUNNING_IN_SHORT)
                 {
+                    STOP();
                     RUN(SequenceStatus_t.RUNNING_IN);
                 }
             }
