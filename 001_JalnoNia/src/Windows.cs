@@ -30,6 +30,7 @@ namespace JalnoNia
 
         private System.Windows.Forms.Timer LarmTimer = new System.Windows.Forms.Timer();        //laddas från systemdata
         private System.Windows.Forms.Timer LarmFilterTimer = new System.Windows.Forms.Timer();   //laddas från systemdata
+        private bool c_LarmFilterOff = false;                   // true = filtertid 0, larmet kontrolleras utan filter
         private bool LarmNivå;                                  // true = fönstret är i larmtillstånd, false = fönstret är i normaltillstånd
         private bool WindowsWasAutoPopUp;                       // True om fönstret visas som en automatisk popup, annars false
         public bool useLarmTimer = true;
@@ -442,12 +443,15 @@ namespace JalnoNia
         {
             set
             {
-                // Unlike LarmIntervall, the filter time is given directly in milliseconds.
-                LarmFilterTimer.Interval = value;
+                // Unlike LarmIntervall, the filter time is given directly in milliseconds. The
+                // timer takes no 0, so 0 (no filter) is kept apart.
+                c_LarmFilterOff = (value == 0);
+                if (value != 0)
+                    LarmFilterTimer.Interval = value;
             }
             get
             {
-                return Convert.ToInt32(LarmFilterTimer.Interval);
+                return c_LarmFilterOff ? 0 : Convert.ToInt32(LarmFilterTimer.Interval);
             }
         }
         
@@ -1809,6 +1813,7 @@ namespace JalnoNia
                 if (!larm)
                 {
                     this.LarmFilterTimer.Enabled = false;
+                    this.LarmTimer.Enabled = false;
                     this.LarmNivå = false;
 
                     if (this.AutomaticHide && this.WindowsWasAutoPopUp)

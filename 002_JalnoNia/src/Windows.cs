@@ -48,6 +48,7 @@ namespace JalnoNia
 		public bool useLarmTimer = true;
 		private System.Windows.Forms.Timer LarmTimer = new System.Windows.Forms.Timer();
 		private System.Windows.Forms.Timer LarmFilterTimer = new System.Windows.Forms.Timer();
+		private bool c_LarmFilterOff = false;
 
 		private Color		BackColorTemp = Color.Empty;
 		private String		AppPath;
@@ -497,11 +498,13 @@ namespace JalnoNia
 		{
 			get
 			{
-				return Convert.ToInt32(LarmFilterTimer.Interval);
+				return c_LarmFilterOff ? 0 : Convert.ToInt32(LarmFilterTimer.Interval);
 			}
 			set
 			{
-				LarmFilterTimer.Interval =value;
+				c_LarmFilterOff = (value == 0);
+				if (value != 0)
+					LarmFilterTimer.Interval =value;
 			}
 		}
 
@@ -1959,6 +1962,7 @@ namespace JalnoNia
 					// Stopping the filter timer here cancels a pending alarm whose condition
 					// dropped before the filter time ran out.
 					LarmFilterTimer.Enabled = false;
+					LarmTimer.Enabled = false;
 					LarmNivå = false;
 					if (AutomaticHide && WindowsWasAutoPopUp && !LarmNivå)
 					{
