@@ -108,6 +108,12 @@ namespace JalnoNia.Tests
                     ProgramHost.Call(vcr, "cResetImg_MouseUp", img, Tap());
                     Assert.Equal(3, vcr.Antal);     // the release after a reset does not subtract
                     Assert.Equal("3", Shown(vcr, "cText2"));
+                    // Locked, a tap changes nothing.
+                    host.WB.P.Locked = true;
+                    ProgramHost.Call(vcr, "cResetImg_MouseDown", img, Tap());
+                    ProgramHost.Call(vcr, "cResetImg_MouseUp", img, Tap());
+                    Assert.Equal(3, vcr.Antal);
+                    host.WB.lockedForm.Close();
                 });
             }
         }
@@ -123,7 +129,8 @@ namespace JalnoNia.Tests
                 + "<Larmsida>19</Larmsida><X>10</X><Y>70</Y><Width>300</Width><Height>40</Height></ValueTextTime>"
                 + "<ValueTextTime><VTTNr>2</VTTNr><Reset>-1</Reset><Text>Down</Text><StartTid>1</StartTid><IncCount>0</IncCount>"
                 + "<IndataID>20</IndataID><IndataPort>2</IndataPort><TriggValue>3</TriggValue>"
-                + "<X>10</X><Y>120</Y><Width>300</Width><Height>40</Height></ValueTextTime>"));
+                + "<TriggvalueTimmar>1</TriggvalueTimmar><TriggvalueMinuter>0</TriggvalueMinuter><TriggvalueSekunder>30</TriggvalueSekunder>"
+                + "<ReuccuringLarm>-1</ReuccuringLarm><LarmIntervall>1</LarmIntervall><Larmsida>18</Larmsida><X>10</X><Y>120</Y><Width>300</Width><Height>40</Height></ValueTextTime>"));
             using (ProgramHost host = ProgramHost.Start(xml))
             {
                 CValueTextTime up = host.Invoke(() => host.WB.P.getWindow(15).getVTT(1));
@@ -141,6 +148,8 @@ namespace JalnoNia.Tests
                     Assert.True(((System.Windows.Forms.Timer)ProgramHost.Field(up, "SekundTimer")).Enabled);
                 });
                 Assert.True(ProgramHost.WaitFor(() => host.Invoke(() => up.TotalTidTicks >= TimeSpan.TicksPerSecond), 3000), "run time not counted");
+                // Counting down, 0:59:5x is under the trigger 1:0:30 taken as one time: the page comes back every LarmIntervall.
+                Assert.True(ProgramHost.WaitFor(() => host.Invoke(() => Z(host, 18) < Z(host, 15)), 3000), "count-down alarm page not shown again");
                 host.Invoke(() =>
                 {
                     Assert.Equal("0:0:1", Shown(up, "cText2"));
@@ -195,7 +204,12 @@ namespace JalnoNia.Tests
                     Feed(host, 20, 4, 0, 3, 0);                 // input low: stops
                     Assert.False(((System.Windows.Forms.Timer)ProgramHost.Field(sec, "SekundTimer")).Enabled);
                     Assert.False(((System.Windows.Forms.Timer)ProgramHost.Field(min, "SekundTimer")).Enabled);
+                    // The link comes online with min's input at its trigger: it runs from now on.
+                    host.WB.setInData(20, 5, 1);
+                    ProgramHost.Call(min, "WB_Online", null, EventArgs.Empty);
                 });
+                Assert.True(ProgramHost.WaitFor(() => host.Invoke(() => min.TotalTidTicks) != 2 * TimeSpan.TicksPerMinute, 3000));
+                Assert.True(Math.Abs(host.Invoke(() => min.TotalTidTicks) - 2 * TimeSpan.TicksPerMinute) < 10 * TimeSpan.TicksPerSecond);
             }
         }
 

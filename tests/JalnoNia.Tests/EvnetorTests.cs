@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using JalnoNia;
 using Xunit;
 
@@ -39,6 +40,22 @@ namespace JalnoNia.Tests
                     ev.STOP();
                     Assert.True(((Thread)ProgramHost.Field(ev, "EvnetorThread")).Join(5000));
                 }
+            }
+        }
+
+        [Fact]
+        public void WithoutTheSignItsThreadSaysSoAndEndsAndTheProgramRunsOn()
+        {
+            Environment.SetEnvironmentVariable("JALNONIA_CAN_PORT", "47190");
+            File.Delete(Path.Combine(Directory.GetCurrentDirectory(), "COM1"));
+            using (ProgramHost host = ProgramHost.Start(Layout(SignCode), ProgramHost.Ini("CAN1")))
+            {
+                Form box = null;
+                Assert.True(ProgramHost.WaitFor(() => { foreach (Form f in Application.OpenForms) if (f.GetType().Name == "MessageBoxForm") box = f; return box != null; }, 5000), "no box");
+                box.Invoke(new Action(box.Close));
+                CEvnetor ev = ((CEvnetor[])ProgramHost.Field(host.WB.P.getWindow(1), "Evnetor"))[0];
+                Assert.True(((Thread)ProgramHost.Field(ev, "EvnetorThread")).Join(5000));
+                Assert.False(host.Exited);
             }
         }
 

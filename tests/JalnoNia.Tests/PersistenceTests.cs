@@ -114,7 +114,7 @@ namespace JalnoNia.Tests
         [Fact]
         public void IniWithMissingKeyIsRewrittenInFullKeepingTheValuesItHad()
         {
-            using (ProgramHost host = ProgramHost.Start(null, Ini("<ComPort>COM7</ComPort><Baud>9600</Baud><Passkey>77</Passkey>")))
+            using (ProgramHost host = ProgramHost.Start(null, Ini("<ComPort>COM7</ComPort><Baud>9600</Baud><Passkey>77</Passkey><Duplex>HALF</Duplex>")))
             {
                 Assert.Equal("COM7", host.WB.COM.PortName);
                 Assert.Equal(9600, host.WB.COM.BaudRate);
@@ -122,6 +122,7 @@ namespace JalnoNia.Tests
                 Assert.Equal("COM7", IniNode("ComPort").InnerText);
                 Assert.Equal("9600", IniNode("Baud").InnerText);
                 Assert.Equal("77", IniNode("Passkey").InnerText);
+                Assert.Equal("HALF", IniNode("Duplex").InnerText);
             }
         }
 

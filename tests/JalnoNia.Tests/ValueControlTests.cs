@@ -52,7 +52,10 @@ namespace JalnoNia.Tests
                 // Reversed limits: BitMin 200 -> ValueMin 0, BitMax 50 -> ValueMax 300.
                 "<ValueText><VTNr>2</VTNr><BitMin>200</BitMin><BitMax>50</BitMax><ValueMin>0</ValueMin><ValueMax>300</ValueMax><IndataID>10</IndataID><IndataPort>2</IndataPort></ValueText>" +
                 "<ValueText><VTNr>3</VTNr>" + Scaled + "<IndataID>10</IndataID><IndataPort>1</IndataPort><MeanValueOf>500</MeanValueOf></ValueText>" +
-                "<ValueText><VTNr>4</VTNr>" + Scaled + "<IndataID>10</IndataID><IndataPort>1</IndataPort><ProhibitUpdateMs>1500</ProhibitUpdateMs></ValueText>");
+                "<ValueText><VTNr>4</VTNr>" + Scaled + "<IndataID>10</IndataID><IndataPort>1</IndataPort><ProhibitUpdateMs>1500</ProhibitUpdateMs></ValueText>" +
+                // Averaged: bits 100..200 -> 0..100, and the reversed limits of VT 2.
+                "<ValueText><VTNr>5</VTNr><BitMin>100</BitMin><BitMax>200</BitMax><ValueMin>0</ValueMin><ValueMax>100</ValueMax><IndataID>10</IndataID><IndataPort>3</IndataPort><MeanValueOf>500</MeanValueOf></ValueText>" +
+                "<ValueText><VTNr>6</VTNr><BitMin>200</BitMin><BitMax>50</BitMax><ValueMin>0</ValueMin><ValueMax>300</ValueMax><IndataID>10</IndataID><IndataPort>2</IndataPort><MeanValueOf>500</MeanValueOf></ValueText>");
             using (ProgramHost host = ProgramHost.Start(xml))
             {
                 object vt1 = Ctl(host, "VT", 1), vt2 = Ctl(host, "VT", 2), vt3 = Ctl(host, "VT", 3), vt4 = Ctl(host, "VT", 4);
@@ -71,6 +74,20 @@ namespace JalnoNia.Tests
                 Assert.Equal("200", Text(host, vt2, "cText2"));    // 300 - 2 * (100 - 50)
                 Feed(host, 10, 2, 10);
                 Assert.Equal("300", Text(host, vt2, "cText2"));    // below BitMax clamps to it
+                object vt5 = Ctl(host, "VT", 5), vt6 = Ctl(host, "VT", 6);
+                Feed(host, 10, 3, 150);
+                Assert.True(ProgramHost.WaitFor(() => Text(host, vt5, "cText2") == "50", 3000));
+                Feed(host, 10, 2, 100);
+                Assert.True(ProgramHost.WaitFor(() => Text(host, vt6, "cText2") == "200", 3000));
+
+                // A handler that fails once does not stop the screen's refresh: the full redraw
+                // (about every 360 ms, offline too) shows a new input.
+                bool thrown = false;
+                EventInDataChanged once = ids => { if (!thrown) { thrown = true; throw new InvalidOperationException("once"); } };
+                host.Invoke(() => host.WB.COM.InDataChanged += once);
+                Assert.True(ProgramHost.WaitFor(() => thrown, 3000));
+                host.Invoke(() => host.WB.setInData(10, 1, 150));
+                Assert.True(ProgramHost.WaitFor(() => Text(host, vt1, "cText2") == "750", 3000));
             }
         }
 
@@ -79,12 +96,15 @@ namespace JalnoNia.Tests
         {
             string xml = Layout(
                 "<ValueLabel><Nr>1</Nr><IndataID>10</IndataID><IndataPort>2</IndataPort><BitMin>0</BitMin><BitMax>255</BitMax><ValueMin>0</ValueMin><ValueMax>100</ValueMax><Alignment>Höger</Alignment></ValueLabel>" +
+                // A MeanValueOf under 100 ms keeps no samples: the label shows the input itself.
+                "<ValueLabel><Nr>2</Nr><IndataID>10</IndataID><IndataPort>2</IndataPort><BitMin>0</BitMin><BitMax>255</BitMax><ValueMin>0</ValueMin><ValueMax>100</ValueMax><MeanValueOf>50</MeanValueOf></ValueLabel>" +
                 "<Label><LabelNr>1</LabelNr><Text>Hello</Text><FontSize>12</FontSize><BackColor><r>1</r><g>2</g><b>3</b></BackColor><FontColor><r>4</r><g>5</g><b>6</b></FontColor><Alignment>Centrerad</Alignment><X>5</X><Y>6</Y><Width>70</Width><Height>20</Height></Label>");
             using (ProgramHost host = ProgramHost.Start(xml))
             {
                 object vl = Ctl(host, "VL", 1);
                 Feed(host, 10, 2, 51);
                 Assert.Equal("20", Text(host, vl, "cText2"));
+                Assert.Equal("20", Text(host, Ctl(host, "VL", 2), "cText2"));
                 Feed(host, 10, 2, 255);
                 Assert.Equal("100", Text(host, vl, "cText2"));
                 host.Invoke(() =>
@@ -126,21 +146,22 @@ namespace JalnoNia.Tests
             string xml = Layout(
                 "<BarGraph><Nr>1</Nr><IndataID>10</IndataID><IndataPort>4</IndataPort><BitMin>0</BitMin><BitMax>255</BitMax><IncreasDirection>RIGHT</IncreasDirection><X>10</X><Y>60</Y><Width>200</Width><Height>30</Height><Img>vc_bar.png</Img></BarGraph>" +
                 "<BarGraph><Nr>2</Nr><IndataID>10</IndataID><IndataPort>4</IndataPort><BitMin>0</BitMin><BitMax>255</BitMax><IncreasDirection>UP</IncreasDirection><X>300</X><Y>100</Y><Width>30</Width><Height>200</Height><Img>vc_bar.png</Img></BarGraph>" +
+                "<BarGraph><Nr>3</Nr><IndataID>10</IndataID><IndataPort>4</IndataPort><BitMin>0</BitMin><BitMax>200</BitMax><IncreasDirection>LEFT</IncreasDirection><X>10</X><Y>20</Y><Width>200</Width><Height>30</Height><Img>vc_bar.png</Img></BarGraph>" +
                 "<Gauge><Nr>1</Nr><ID>10</ID><Port>5</Port><LarmID>10</LarmID><LarmPort>5</LarmPort><TriggVal>GREATER_THEN</TriggVal><LarmValue>200</LarmValue>" +
                 "<Origo_X>75</Origo_X><Origo_Y>75</Origo_Y><RotationMedurs>-1</RotationMedurs><BitMin>0</BitMin><BitMax>255</BitMax><MinVinkel>225</MinVinkel><MaxVinkel>315</MaxVinkel>" +
                 "<NeedleLength>60</NeedleLength><NeedleThickness>3</NeedleThickness><X>10</X><Y>100</Y><Width>150</Width><Height>150</Height></Gauge>");
             using (ProgramHost host = ProgramHost.Start(xml))
             {
-                CBarGraph right = (CBarGraph)Ctl(host, "BG", 1), up = (CBarGraph)Ctl(host, "BG", 2);
+                CBarGraph right = (CBarGraph)Ctl(host, "BG", 1), up = (CBarGraph)Ctl(host, "BG", 2), left = (CBarGraph)Ctl(host, "BG", 3);
                 Cgauge g = (Cgauge)Ctl(host, "Gauge", 1);
                 // Under Mono a late X configure event of an earlier size can undo a new one; the
                 // program's full redraw (about every 360 ms) sets it again, so the sizes are awaited.
                 Func<Func<bool>, bool> shows = c => ProgramHost.WaitFor(() => host.Invoke(c), 2000);
                 Feed(host, 10, 4, 128);
-                // Up grows upward from the bottom edge at 300.
-                Assert.True(shows(() => right.Width == 100 && up.Height == 100 && up.Top == 200));
+                // Up grows upward from the bottom edge at 300, left leftward from the right edge at 210.
+                Assert.True(shows(() => right.Width == 100 && up.Height == 100 && up.Top == 200 && left.Width == 128 && left.Left == 82));
                 Feed(host, 10, 4, 255);
-                Assert.True(shows(() => right.Width == 200 && up.Top == 100));
+                Assert.True(shows(() => right.Width == 200 && up.Top == 100 && left.Width == 200 && left.Left == 10));
                 Feed(host, 10, 4, 0);
                 Assert.True(shows(() => right.Width == 0));
 

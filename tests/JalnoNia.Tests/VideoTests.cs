@@ -61,6 +61,20 @@ namespace JalnoNia.Tests
         {
             using (ProgramHost host = ProgramHost.Start(Layout))
             {
+                // A click makes the panel fill window 25, the next puts it back at its place from the
+                // layout, as the display has it, and so on.
+                Windows window = host.Invoke(() => { host.WB.P.ShowWindow(25); return host.WB.P.getWindow(25); });
+                VideoPanel p = host.Invoke(() => window.getVideoPanel(1));
+                Func<Point> place = () => host.Invoke(() => p.PointToScreen(Point.Empty) - (Size)window.PointToScreen(Point.Empty));
+                Action<Point> click = expected =>
+                {
+                    host.Invoke(() => ProgramHost.Call(p, "OnClick", EventArgs.Empty));
+                    Assert.True(ProgramHost.WaitFor(() => place() == expected, 2000), "the panel is at " + place() + ", not " + expected);
+                };
+                // Also right after load, with the preview from DefaultDeviceNr on.
+                click(Point.Empty);
+                click(new Point(340, 60));
+
                 host.Invoke(() =>
                 {
                     VideoPanel panel = host.WB.P.getWindow(25).getVideoPanel(1);
@@ -91,16 +105,9 @@ namespace JalnoNia.Tests
                     Assert.Null(chosen.PreviewWindow);
                 });
 
-                // A click makes the panel fill window 25, the next puts it back at its place from the
-                // layout, as the display has it, and so on.
-                Windows window = host.Invoke(() => { host.WB.P.ShowWindow(25); return host.WB.P.getWindow(25); });
-                VideoPanel p = host.Invoke(() => window.getVideoPanel(1));
-                Func<Point> place = () => host.Invoke(() => p.PointToScreen(Point.Empty) - (Size)window.PointToScreen(Point.Empty));
+                // And after the preview was turned on and off again.
                 foreach (Point expected in new[] { Point.Empty, new Point(340, 60), Point.Empty, new Point(340, 60) })
-                {
-                    host.Invoke(() => ProgramHost.Call(p, "OnClick", EventArgs.Empty));
-                    Assert.True(ProgramHost.WaitFor(() => place() == expected, 2000), "the panel is at " + place() + ", not " + expected);
-                }
+                    click(expected);
             }
         }
     }

@@ -59,7 +59,8 @@ namespace JalnoNia.Tests
                 Btn(12, "B_PDF", "<PDFPath>missing.pdf</PDFPath>") +
                 Btn(13, "B_SETTINGS") +
                 Btn(14, "B_EXIT", "<ExitTimerInterval>400</ExitTimerInterval>") +
-                Btn(15, "B_LINK", "<Link>20</Link>")) +
+                Btn(15, "B_LINK", "<Link>20</Link>") +
+                Btn(16, "B_LED", Stmt("AND", 2, 4, "EQUALS", 1) + Stmt("OR", 0, 0, "EQUALS", 0))) +
             Win(2, "<usePassword>-1</usePassword><Password>1234</Password>" + Btn(1, "B_BACK")) +
             Win(100, "") +
             Alarm(20, 5, 1, "GREATER_THEN", 100, "<useLarmTimer>-1</useLarmTimer><LarmIntervall>1</LarmIntervall>") +
@@ -260,10 +261,13 @@ namespace JalnoNia.Tests
         {
             using (ProgramHost host = ProgramHost.Start(Layout))
             {
-                Buttons led = host.Invoke(() => B(host, 7));
+                Buttons led = host.Invoke(() => B(host, 7)), closingOr = host.Invoke(() => B(host, 16));
                 Func<Buttons, bool> on = x => host.Invoke(() => x.Image == Img(x, "Bild2"));
                 SetIn(host, 2, 3, 5);                       // second group: 5 < 3 fails
                 Assert.False(on(led));
+                Assert.False(on(closingOr));                // its one group fails; the closing OR adds none
+                SetIn(host, 2, 4, 1);
+                Assert.True(on(closingOr));
                 SetIn(host, 2, 1, 1);                       // first group: only one of two rows
                 Assert.False(on(led));
                 SetIn(host, 2, 2, 1);                       // both rows of the first group
@@ -481,6 +485,13 @@ namespace JalnoNia.Tests
                 System.Threading.Thread.Sleep(2600);
                 Assert.Equal(0, ut(6, 2));
                 Assert.Equal(0, ut(5, 1));
+
+                // Ramp XL started with the ramp already at the top ends at step 1.
+                SetIn(host, 21, 3, 160);
+                press(1);
+                System.Threading.Thread.Sleep(500);
+                Assert.Equal(0, ut(5, 1));
+                Assert.Equal(0, ut(5, 4));
             }
         }
     }
