@@ -9,7 +9,7 @@ using Xunit;
 namespace JalnoNia.Tests
 {
     /// <summary>
-    /// Jobs 9-15 of issue 6: counters, run-time clocks, the non-visual counter and regulator,
+    /// Counters, run-time clocks, the non-visual counter and regulator,
     /// products and chambers, the clock and the interval log, each built by LoadWindows from a
     /// layout the test writes and driven through node values the way the link threads set them.
     /// </summary>
@@ -52,7 +52,6 @@ namespace JalnoNia.Tests
             return new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
         }
 
-        // Job 9
         [Fact]
         public void ValueCountResetCountsRisingEdgesByStepAndResetsAndOpensAlarmPage()
         {
@@ -118,7 +117,6 @@ namespace JalnoNia.Tests
             }
         }
 
-        // Job 10
         [Fact]
         public void ValueTextTimeRunsWhileInputAtTriggerCountsUpOrDownResetsAndOpensAlarmPage()
         {
@@ -165,7 +163,6 @@ namespace JalnoNia.Tests
             }
         }
 
-        // Job 11
         [Fact]
         public void ValueTextTimePortResetSendsElapsedTimeAndResetsFromItsResetPort()
         {
@@ -213,7 +210,6 @@ namespace JalnoNia.Tests
             }
         }
 
-        // Job 12
         [Fact]
         public void CircularCounterCountsWrapsAndResetsAndRegulatorSwitchesHeater()
         {
@@ -324,7 +320,6 @@ namespace JalnoNia.Tests
             + "<ChamberText><Nr>1</Nr><Name>Text1</Name><ChamberType>TypeA</ChamberType><Type>Chamber1</Type>"
             + "<X>10</X><Y>210</Y><Width>240</Width><Height>30</Height></ChamberText>";
 
-        // Job 13
         [Fact]
         public void ChosenProductIsSentTakenByChamberButtonShownByChamberTextAndRestoredAtStart()
         {
@@ -391,7 +386,6 @@ namespace JalnoNia.Tests
             }
         }
 
-        // Job 14
         [Fact]
         public void SetTimeShowsClockWithOrWithoutSecondsAndTapOpensSetDateTime()
         {
@@ -418,7 +412,6 @@ namespace JalnoNia.Tests
             }
         }
 
-        // Job 15
         [Fact]
         public void IntervalLogWritesActiveRowsEachIntervalUntilMaxLogTimeAndTogglesOnTap()
         {

@@ -8,7 +8,7 @@ using Xunit;
 namespace JalnoNia.Tests
 {
     /// <summary>
-    /// Jobs 1-8 of issue 6: value controls built by LoadWindows from a layout, fed through the
+    /// Value controls built by LoadWindows from a layout, fed through the
     /// WhiteBoard the way the link does it, and read back from what they show and send.
     /// </summary>
     public class ValueControlTests

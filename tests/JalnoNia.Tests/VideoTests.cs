@@ -10,7 +10,7 @@ using Xunit;
 namespace JalnoNia.Tests
 {
     /// <summary>
-    /// Issue 14: the two video panels, built by LoadWindows from a layout the test writes, on the
+    /// The two video panels, built by LoadWindows from a layout the test writes, on the
     /// camera stand-ins (stubs/AMCamera.cs, stubs/DirectXCapture.cs).
     /// </summary>
     public class VideoTests
@@ -22,7 +22,6 @@ namespace JalnoNia.Tests
             "<VideoPanel><Nr>1</Nr><DefaultDeviceNr>1</DefaultDeviceNr><X>340</X><Y>60</Y><Width>320</Width><Height>240</Height></VideoPanel>" +
             "</Window></Project>";
 
-        // Job 1
         [Fact]
         public void CameraRunsWhileItsWindowIsShownAndATapTogglesIt()
         {
@@ -55,7 +54,6 @@ namespace JalnoNia.Tests
             }
         }
 
-        // Job 2
         [Fact]
         public void VideoPanelPreviewsTheChosenDevice()
         {

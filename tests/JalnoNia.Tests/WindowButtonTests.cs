@@ -9,7 +9,7 @@ using Xunit;
 namespace JalnoNia.Tests
 {
     /// <summary>
-    /// Windows, buttons and alarm windows (issue 9), pressed through the buttons' own mouse
+    /// Windows, buttons and alarm windows, pressed through the buttons' own mouse
     /// handlers on windows built from a layout the test writes.
     /// </summary>
     public class WindowButtonTests
