@@ -249,7 +249,7 @@ namespace JalnoNia
             try
             {
                 // These are only defaults for the branches that assign nothing. The division is an
-                // integer one, so for a span of 0..255 this gives 127.
+                // integer one, so for a span of 0..255 this gives 127 + 0.5, rounded to the even 128.
                 int tmpBitX = Convert.ToInt32((X_BitMax - X_BitMin) / 2 + 0.5);
                 int tmpBitY = Convert.ToInt32((Y_BitMax - Y_BitMin) / 2 + 0.5);
 

@@ -498,7 +498,7 @@ namespace JalnoNia {
                     return;
                 }
 
-                if ((delayPunkterat + delayLoss) < delayUtKörning) { //Om tiden för dela 0 + tid för slanglossning är större än utkörningstiden
+                if ((delayPunkterat + delayLoss) < delayUtKörning) { //Om tiden för dela 0 + tid för slanglossning är mindre än utkörningstiden
                     this.setLossning (false);
                     SequenceTimer.Start (Math.Max (delayUtKörning - delayPunkterat - delayLoss, 100));
                     return;

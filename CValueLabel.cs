@@ -197,7 +197,7 @@ namespace JalnoNia {
             set {
                 try {
                     cMeanValueOf = value;
-                    // Values of 100 or less leave the sample timer as it was, so averaging is
+                    // Values below 100 leave the sample timer as it was, so averaging is
                     // never switched on below one full 100 ms sample.
                     if (value > 99) {
                         MeanTimePullTimer.Interval = 100;

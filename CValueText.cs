@@ -103,7 +103,7 @@ namespace JalnoNia
         }
         //
         private void ProhibitTimer_Tick(object sender, EventArgs e)
-        // Redovisningen av insignalens aktuella nivå/medelvärde var senaste prohibitupdateMs sekund
+        // Redovisningen av insignalens aktuella nivå/medelvärde var senaste prohibitupdateMs millisekund
         {
             // The timer is turned off first because DrawValue returns early while it is enabled.
             // It is turned back on afterwards so the next throttled refresh is still scheduled.
@@ -263,7 +263,7 @@ namespace JalnoNia
         }
         //
         public int ProhibitUpdateMs
-        // Det måste gå minst ProhibitUpdateMs sekunder mellan varje redovisad visning av insignalens aktuella nivå/medelvärde
+        // Det måste gå minst ProhibitUpdateMs millisekunder mellan varje redovisad visning av insignalens aktuella nivå/medelvärde
         {
             get { return cProhibitUpdateMs; }
             set

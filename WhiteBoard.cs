@@ -258,8 +258,9 @@ namespace JalnoNia
         }
 
         /// <summary>
-        /// Alarm windows are shown from priority 255 down to 0, each brought to front in turn, so
-        /// within one window the one with the highest priority ends on top. P.W.Length is read
+        /// Windows are visited in slot order; the inner loop matches each window only at its own
+        /// LarmPrioritet, so alarming windows come to front in slot order and the last one ends on
+        /// top. P.W.Length is read
         /// before the null check on P, so a null P is caught by the handler, not skipped.
         /// </summary>
         private void CheckForAlamsAndShowAlarmWindow()
