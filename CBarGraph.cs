@@ -221,9 +221,9 @@ namespace JalnoNia
                                 Width = 0;
                             else
                             {
-                                // This uses the reversed formula even though BitMin < BitMax here.
-                                // With 0..200 and an input of 50, p is 1.25, and Width becomes
-                                // 1.25 × MaxWidth.
+                                // The reversed form of the formula gives the same fraction here:
+                                // with 0..200 and an input of 50, p is 0.25, and Width becomes
+                                // 0.25 × MaxWidth.
                                 p = 1.0f - (float)(TmpData - BitMax) / (float)(BitMin - BitMax);
                                 Width = (int)Convert.ToInt16(MaxWidth * p);
                                 // Left moves so that the right edge stays at startLEFT + MaxWidth.
