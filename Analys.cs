@@ -970,14 +970,14 @@ namespace JalnoNia
             {
                 // The button column gets a third of the form width. Convert.ToInt16 throws above
                 // 32767, and the catch below takes that error.
-                panel4.Width = (int)Convert.ToInt16(this.Width / 3);
+                panel4.Width = Convert.ToInt16(this.Width / 3);
 
 
                 // Count - 1 leaves the last column (port 8) at its designer width. The rest get an
                 // equal share, for example a width of 426 gives 426 / 7 = 60 each.
                 for (int i = 0; i < valueList2.Columns.Count - 1; i++)
                 {
-                    valueList2.Columns[i].Width = (int)Convert.ToInt16(valueList2.Width / 7);
+                    valueList2.Columns[i].Width = Convert.ToInt16(valueList2.Width / 7);
                 }
             }
             catch (Exception exc)

@@ -261,10 +261,7 @@ namespace JalnoNia
 			{
 				uint bitPattern = getBittPatternFromId(ID);
 
-				bool retVal = false;
-				retVal = CANSetData(1, bitPattern, port, data);
-
-				return retVal;
+				return CANSetData(1, bitPattern, port, data);
 			}
 			catch(Exception ex)
 			{
@@ -358,14 +355,14 @@ namespace JalnoNia
 							UpdatedIDs[i-1] = true;
 
 							for(byte p=1; p<=8; p++)
-								WB.setInData((byte)(i), p, getData((byte)(i), p));
+								WB.setInData(i, p, getData(i, p));
 							DataRetrived = true;
 							DebugAktivaIdIn[i-1] = true;
 						}
 						else if(WB.getAktivaUt(i))	//If not new data on AktivaUt --> Set to data to Indata[]
 						{
 							for(byte p=1; p<=8; p++)
-								WB.setInData((byte)(i),p, WB.getUtData((byte)(i), p));
+								WB.setInData(i,p, WB.getUtData(i, p));
 						}
 					}
 				}

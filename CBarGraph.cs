@@ -146,7 +146,7 @@ namespace JalnoNia
 
                                 // Convert.ToInt16 rounds half to even and throws above 32767,
                                 // which the catch then reports.
-                                Height = (int)Convert.ToInt16(MaxHeight * p);
+                                Height = Convert.ToInt16(MaxHeight * p);
                                 Top = startTOP + (MaxHeight - Height);
                                 // The image is shifted up by the part that is hidden, so the
                                 // visible slice stays at the bottom of the full-size picture.
@@ -169,7 +169,7 @@ namespace JalnoNia
                                 // Reversed range: a lower input gives a taller bar. For example,
                                 // with BitMin 200, BitMax 0 and input 50, p is 0.75.
                                 p = 1.0f - (float)(TmpData - BitMax) / (float)(BitMin - BitMax);
-                                Height = (int)Convert.ToInt16(MaxHeight * p);
+                                Height = Convert.ToInt16(MaxHeight * p);
                                 Top = startTOP + (MaxHeight - Height);
                                 Bild1.Top = Height - MaxHeight;
                                 Bild1.Left = 0;
@@ -189,7 +189,7 @@ namespace JalnoNia
                             else
                             {
                                 p = (float)(TmpData - BitMin) / (float)(BitMax - BitMin);
-                                Height = (int)Convert.ToInt16(MaxHeight * p);
+                                Height = Convert.ToInt16(MaxHeight * p);
                                 Bild1.Left = 0;
                             }
                         }
@@ -203,7 +203,7 @@ namespace JalnoNia
                             else
                             {
                                 p = 1.0f - (float)(TmpData - BitMax) / (float)(BitMin - BitMax);
-                                Height = (int)Convert.ToInt16(MaxHeight * p);
+                                Height = Convert.ToInt16(MaxHeight * p);
                                 Bild1.Left = 0;
                             }
                         }
@@ -225,7 +225,7 @@ namespace JalnoNia
                                 // with 0..200 and an input of 50, p is 0.25, and Width becomes
                                 // 0.25 × MaxWidth.
                                 p = 1.0f - (float)(TmpData - BitMax) / (float)(BitMin - BitMax);
-                                Width = (int)Convert.ToInt16(MaxWidth * p);
+                                Width = Convert.ToInt16(MaxWidth * p);
                                 // Left moves so that the right edge stays at startLEFT + MaxWidth.
                                 Left = startLEFT + (MaxWidth - Width);
                             }
@@ -243,7 +243,7 @@ namespace JalnoNia
                             else
                             {
                                 p = 1.0f - (float)(TmpData - BitMax) / (float)(BitMin - BitMax);
-                                Width = (int)Convert.ToInt16(MaxWidth * p);
+                                Width = Convert.ToInt16(MaxWidth * p);
                                 Left = startLEFT + (MaxWidth - Width);
                             }
                         }
@@ -260,7 +260,7 @@ namespace JalnoNia
                             else
                             {
                                 p = (float)(TmpData - BitMin) / (float)(BitMax - BitMin);
-                                Width = (int)Convert.ToInt16(MaxWidth * p);
+                                Width = Convert.ToInt16(MaxWidth * p);
                             }
                         }
                         else
@@ -273,7 +273,7 @@ namespace JalnoNia
                             else
                             {
                                 p = 1.0f - (float)(TmpData - BitMax) / (float)(BitMin - BitMax);
-                                Width = (int)Convert.ToInt16(MaxWidth * p);
+                                Width = Convert.ToInt16(MaxWidth * p);
                             }
                         }
                         break;

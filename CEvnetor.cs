@@ -234,7 +234,7 @@ namespace JalnoNia
 			{
 				byte ID = WB.getUtData(2,1);
 				if(ID >0)
-					SkyltUt = Convert.ToByte(ID);
+					SkyltUt = ID;
  
 			}
 			catch (Exception e)

@@ -217,7 +217,7 @@ namespace JalnoNia
         }
         else
         {
-          TidattSända = (byte)byte.MaxValue;
+          TidattSända = byte.MaxValue;
         }
         byte TidattSändaMin;
         if (TotalTid.TotalMinutes < 0)
@@ -230,7 +230,7 @@ namespace JalnoNia
         }
         else
         {
-          TidattSändaMin = (byte)byte.MaxValue;
+          TidattSändaMin = byte.MaxValue;
         }
 
         if (ClockOutID > 0 && ClockOutID < 26 && ClockOutPort > 0 && ClockOutPort < 9)

@@ -232,7 +232,7 @@ namespace JalnoNia
             if(BitMax != BitMin)
             {
                 float scale = (float)(ValueMax -ValueMin)/((float)(BitMax -BitMin));
-                this.cText2.Text = Convert.ToString((int)Convert.ToInt32(scale*(cBitValue - BitMin) + ValueMin ));
+                this.cText2.Text = Convert.ToString(Convert.ToInt32(scale*(cBitValue - BitMin) + ValueMin ));
             }
         }
 
@@ -457,13 +457,13 @@ namespace JalnoNia
 
                 cText1.Left = 0;
                 cText1.Height = this.Height;
-                cText1.Width = (int)Convert.ToInt32(P_center.Width*0.5);	
-                cText2.Left = (int)Convert.ToInt32(P_center.Width*0.5);	
+                cText1.Width = Convert.ToInt32(P_center.Width*0.5);	
+                cText2.Left = Convert.ToInt32(P_center.Width*0.5);	
                 cText2.Height = this.Height;
-                cText2.Width = (int)Convert.ToInt32(P_center.Width*0.25);
-                cText3.Left = (int)Convert.ToInt32(P_center.Width*0.75);	
+                cText2.Width = Convert.ToInt32(P_center.Width*0.25);
+                cText3.Left = Convert.ToInt32(P_center.Width*0.75);	
                 cText3.Height = this.Height;
-                cText3.Width =(int)Convert.ToInt32(P_center.Width*0.25);	
+                cText3.Width =Convert.ToInt32(P_center.Width*0.25);	
 
                 cInc.Height = P_right.Height;
                 cDec.Height = P_left.Height;

@@ -116,7 +116,7 @@ namespace JalnoNia
 						// its image.
 						if(c_background1.Image!=null)c_background1.Dispose();
 						c_background1_str=value;
-						c_background1.Image=(Image)(new Bitmap(AppPath +"\\" + value));
+						c_background1.Image=new Bitmap(AppPath +"\\" + value);
 						// Setting BitValue to itself rebuilds the frame with the current value, so
 						// the new picture shows at once.
 						BitValue=BitValue;
@@ -145,7 +145,7 @@ namespace JalnoNia
 						if(c_background2==null)c_background2=new PictureBox();
 						if(c_background2.Image!=null)c_background2.Dispose();
 						c_background2_str=value;
-						c_background2.Image=(Image)(new Bitmap(AppPath +"\\" + value));
+						c_background2.Image=new Bitmap(AppPath +"\\" + value);
 						BitValue=BitValue;
 					}
 				}
@@ -266,7 +266,7 @@ namespace JalnoNia
 						if(c_needle==null)c_needle=new PictureBox();
 						if(c_needle.Image!=null)c_needle.Dispose();
 						c_needle_str=value;
-						c_needle.Image=(Image)(new Bitmap(AppPath +"\\"+ value));
+						c_needle.Image=new Bitmap(AppPath +"\\"+ value);
 					}
 				}
 				catch(Exception ex)

@@ -262,7 +262,7 @@ namespace JalnoNia
                                     // Convert.ToDecimal uses the current culture, so whether the
                                     // decimal separator is a '.' or a ',' depends on the machine's
                                     // locale.
-                                    if (n.InnerXml != "") VTSsettings.FontSettings = new Font(FontFamily.GenericSansSerif, (float)(float)Convert.ToDecimal(n.InnerXml) * WB.ScaleFactor, FontStyle.Regular);
+                                    if (n.InnerXml != "") VTSsettings.FontSettings = new Font(FontFamily.GenericSansSerif, (float)Convert.ToDecimal(n.InnerXml) * WB.ScaleFactor, FontStyle.Regular);
                                     break;
                                 case "X":
                                     // Coordinates are stored as given and are not scaled by
@@ -654,7 +654,7 @@ namespace JalnoNia
                                     // This has the same scaling and culture-dependent parsing as
                                     // the settings font, but an empty FontSize throws here instead
                                     // of being skipped.
-                                    VictronValueText.FontSettings = new Font(FontFamily.GenericSansSerif, (float)(float)Convert.ToDecimal(n.InnerXml) * WB.ScaleFactor, FontStyle.Regular);
+                                    VictronValueText.FontSettings = new Font(FontFamily.GenericSansSerif, (float)Convert.ToDecimal(n.InnerXml) * WB.ScaleFactor, FontStyle.Regular);
                                     break;
                                 case "X":
                                     VictronValueText.Left = Convert.ToInt32(n.InnerXml);

@@ -401,12 +401,11 @@ namespace JalnoNia
                 case "NedtrycktPort":
                   if (innerNode.InnerXml != "")
                   {
-                    int C;
                     nu = 0;
 
                     // NedtrycktID must come before NedtrycktPort, because the send below uses the
-                    // ID read so far. BitValue1 and BitValue2 are not read from this XML, so the
-                    // test uses whatever the object holds at this point.
+                    // ID read so far. BitValue1 and BitValue2 are likewise what Value1 and Value2
+                    // set so far; the object's own values if they come later.
                     VT.NedtrycktPort = Convert.ToByte(innerNode.InnerXml);
                     now = System.DateTime.Now;
                     // Local time as minutes since midnight, 0..1439. For example, 22:30 gives
@@ -421,15 +420,13 @@ namespace JalnoNia
                         : (nu >= VT.BitValue1) && (nu < VT.BitValue2))
                     {
                       VT.NightMode = true;
-                      C = 1;
                       // The mode is sent here during loading: 1 for night, 0 for day.
-                      WB.SetDataToSend(VT.NedtrycktID, VT.NedtrycktPort, (byte)C);
+                      WB.SetDataToSend(VT.NedtrycktID, VT.NedtrycktPort, 1);
                     }
                     else
                     {
                       VT.NightMode = false;
-                      C = 0;
-                      WB.SetDataToSend(VT.NedtrycktID, VT.NedtrycktPort, (byte)C);
+                      WB.SetDataToSend(VT.NedtrycktID, VT.NedtrycktPort, 0);
                     }
                   }
                   break;

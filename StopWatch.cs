@@ -177,12 +177,12 @@ namespace JalnoNia
                 result = 0; 
                 if (StopWatchRunning == true)
                 {
-                    // Integer division truncates before the conversion, e.g. 119999 ms gives 1.
-                    result = Convert.ToInt32((Environment.TickCount - startTicks) / 60000);
+                    // Integer division truncates, e.g. 119999 ms gives 1.
+                    result = (Environment.TickCount - startTicks) / 60000;
                 }
                 else
                 {
-                    result = Convert.ToInt32((stopTicks - startTicks) / 60000);
+                    result = (stopTicks - startTicks) / 60000;
                 }
             }
             return result;

@@ -435,7 +435,7 @@ namespace JalnoNia
             }
             get
             {
-                return Convert.ToInt32(LarmTimer.Interval / 1000);
+                return LarmTimer.Interval / 1000;
             }
         }
 
@@ -451,7 +451,7 @@ namespace JalnoNia
             }
             get
             {
-                return c_LarmFilterOff ? 0 : Convert.ToInt32(LarmFilterTimer.Interval);
+                return c_LarmFilterOff ? 0 : LarmFilterTimer.Interval;
             }
         }
         
