@@ -19,7 +19,7 @@ namespace JalnoNia
         private System.Windows.Forms.TabPage List;
         private System.Windows.Forms.Button button1;
         private System.Windows.Forms.Panel panel2;
-        private System.Windows.Forms.ListView valueList2;
+        private System.Windows.Forms.ListView valueList;
         private System.Windows.Forms.ColumnHeader ID;
         private System.Windows.Forms.ColumnHeader Port1;
         private System.Windows.Forms.ColumnHeader Port2;
@@ -218,19 +218,19 @@ namespace JalnoNia
                             // Existing rows are reused by position, and only cells whose text
                             // changed are written. This avoids clearing the list and adding it
                             // again on every update.
-                            if (valueList2.Items.Count > pass)
+                            if (valueList.Items.Count > pass)
                             {
                                 // Nine cells are compared: the ID text plus the eight port values
                                 // added above.
                                 for (int i = 0; i < 9; i++)
                                 {
-                                    if (lvi.SubItems[i].Text != valueList2.Items[pass].SubItems[i].Text)
-                                        valueList2.Items[pass].SubItems[i].Text = lvi.SubItems[i].Text;
+                                    if (lvi.SubItems[i].Text != valueList.Items[pass].SubItems[i].Text)
+                                        valueList.Items[pass].SubItems[i].Text = lvi.SubItems[i].Text;
                                 }
                             }
                             else
                             {
-                                valueList2.Items.Add(lvi);
+                                valueList.Items.Add(lvi);
                             }
                             lvi = null;
                             pass++;
@@ -238,7 +238,7 @@ namespace JalnoNia
 
                     }
                     // Trims rows left over after IDs were unchecked.
-                    int Numberofitems = valueList2.Items.Count;
+                    int Numberofitems = valueList.Items.Count;
                     if (Numberofitems > pass)
                     {
                         for (int i = pass; i < Numberofitems; i++)
@@ -246,7 +246,7 @@ namespace JalnoNia
                             // Always removes at index pass because later rows shift down after
                             // each removal. For example, with 10 rows and pass 7, index 7 is
                             // removed three times, leaving 7 rows.
-                            valueList2.Items.RemoveAt(pass);
+                            valueList.Items.RemoveAt(pass);
                         }
 
                     }
@@ -282,7 +282,7 @@ namespace JalnoNia
             this.tabControl1 = new System.Windows.Forms.TabControl();
             this.AnalysPage = new System.Windows.Forms.TabPage();
             this.panel2 = new System.Windows.Forms.Panel();
-            this.valueList2 = new System.Windows.Forms.ListView();
+            this.valueList = new System.Windows.Forms.ListView();
             this.ID = new System.Windows.Forms.ColumnHeader();
             this.Port1 = new System.Windows.Forms.ColumnHeader();
             this.Port2 = new System.Windows.Forms.ColumnHeader();
@@ -371,32 +371,32 @@ namespace JalnoNia
             // 
             // panel2
             // 
-            this.panel2.Controls.Add(this.valueList2);
+            this.panel2.Controls.Add(this.valueList);
             this.panel2.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panel2.Location = new System.Drawing.Point(0, 0);
             this.panel2.Name = "panel2";
             this.panel2.Size = new System.Drawing.Size(426, 419);
             this.panel2.TabIndex = 0;
             // 
-            // valueList2
+            // valueList
             // 
-            this.valueList2.Columns.Add(this.ID);
-            this.valueList2.Columns.Add(this.Port1);
-            this.valueList2.Columns.Add(this.Port2);
-            this.valueList2.Columns.Add(this.Port3);
-            this.valueList2.Columns.Add(this.Port4);
-            this.valueList2.Columns.Add(this.Port5);
-            this.valueList2.Columns.Add(this.Port6);
-            this.valueList2.Columns.Add(this.Port7);
-            this.valueList2.Columns.Add(this.Port8);
-            this.valueList2.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.valueList2.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
-            this.valueList2.Location = new System.Drawing.Point(0, 0);
-            this.valueList2.Name = "valueList2";
-            this.valueList2.Size = new System.Drawing.Size(426, 419);
-            this.valueList2.TabIndex = 1;
-            this.valueList2.UseCompatibleStateImageBehavior = false;
-            this.valueList2.View = System.Windows.Forms.View.Details;
+            this.valueList.Columns.Add(this.ID);
+            this.valueList.Columns.Add(this.Port1);
+            this.valueList.Columns.Add(this.Port2);
+            this.valueList.Columns.Add(this.Port3);
+            this.valueList.Columns.Add(this.Port4);
+            this.valueList.Columns.Add(this.Port5);
+            this.valueList.Columns.Add(this.Port6);
+            this.valueList.Columns.Add(this.Port7);
+            this.valueList.Columns.Add(this.Port8);
+            this.valueList.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.valueList.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
+            this.valueList.Location = new System.Drawing.Point(0, 0);
+            this.valueList.Name = "valueList";
+            this.valueList.Size = new System.Drawing.Size(426, 419);
+            this.valueList.TabIndex = 1;
+            this.valueList.UseCompatibleStateImageBehavior = false;
+            this.valueList.View = System.Windows.Forms.View.Details;
             // 
             // ID
             // 
@@ -975,9 +975,9 @@ namespace JalnoNia
 
                 // Count - 1 leaves the last column (port 8) at its designer width. The rest get an
                 // equal share, for example a width of 426 gives 426 / 7 = 60 each.
-                for (int i = 0; i < valueList2.Columns.Count - 1; i++)
+                for (int i = 0; i < valueList.Columns.Count - 1; i++)
                 {
-                    valueList2.Columns[i].Width = Convert.ToInt16(valueList2.Width / 7);
+                    valueList.Columns[i].Width = Convert.ToInt16(valueList.Width / 7);
                 }
             }
             catch (Exception exc)

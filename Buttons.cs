@@ -202,11 +202,11 @@ namespace JalnoNia
 
                         Bild1_Marked = (Bitmap)Bild1.Clone();
                         Pen pen = new Pen(Color.Blue, 8);
-                        Graphics mposition = Graphics.FromImage(Bild1_Marked);
+                        Graphics frameGraphics = Graphics.FromImage(Bild1_Marked);
                         // The rectangle spans the full bitmap size. The pen is centred on the
                         // edge, so only part of the line width falls inside the right and bottom
                         // borders.
-                        mposition.DrawRectangle(pen, 0, 0, Bild1_Marked.Width, Bild1_Marked.Height);
+                        frameGraphics.DrawRectangle(pen, 0, 0, Bild1_Marked.Width, Bild1_Marked.Height);
                     }
                     else
                         MessageBox.Show("Can not find the image: " + value);
@@ -236,8 +236,8 @@ namespace JalnoNia
 
                         Bild2_Marked = (Bitmap)Bild2.Clone();
                         Pen pen = new Pen(Color.Blue, 8);
-                        Graphics mposition = Graphics.FromImage(Bild2_Marked);
-                        mposition.DrawRectangle(pen, 0, 0, Bild2_Marked.Width, Bild2_Marked.Height);
+                        Graphics frameGraphics = Graphics.FromImage(Bild2_Marked);
+                        frameGraphics.DrawRectangle(pen, 0, 0, Bild2_Marked.Width, Bild2_Marked.Height);
                     }
                     else
                         MessageBox.Show("Can not find the image: " + value);
@@ -723,11 +723,11 @@ namespace JalnoNia
 
  
         /// <summary>
-        /// e is 1 for a real touch and 0 when another button in the same group releases this one.
+        /// touch is 1 for a real touch and 0 when another button in the same group releases this one.
         /// The value 0 keeps an Img2 button from being re-marked and stops the release from
         /// spreading further.
         /// </summary>
-        public void MouseDownFunction(int e)
+        public void MouseDownFunction(int touch)
         {
             try
             {
@@ -756,7 +756,7 @@ namespace JalnoNia
                         {
                             if (this.Image == Bild1)
                                 this.Image = Bild1_Marked;
-                            else if (this.Image == Bild2 && e == 0)
+                            else if (this.Image == Bild2 && touch == 0)
                                 this.Image = Bild2_Marked;
                             if (this.Image == Bild1_Marked)
                             {
@@ -773,9 +773,9 @@ namespace JalnoNia
                                                     if (WB.P.getWindow(winCounter).getBtn(count) != this)
                                                         if ((WB.P.getWindow(winCounter).getBtn(count).Image == WB.P.getWindow(winCounter).getBtn(count).Bild2) ||
                                                             (WB.P.getWindow(winCounter).getBtn(count).Image == WB.P.getWindow(winCounter).getBtn(count).Bild2_Marked))
-                                                                if (e != 0)
+                                                                if (touch != 0)
                                                                 {
-                                                                    // Down with e = 0 followed by Up toggles the peer
+                                                                    // Down with touch = 0 followed by Up toggles the peer
                                                                     // from Img2 back to Img and sends 0 to its output.
                                                                     WB.P.getWindow(winCounter).getBtn(count).MouseDownFunction(0);
                                                                     WB.P.getWindow(winCounter).getBtn(count).MouseUpFunction();

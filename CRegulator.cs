@@ -113,8 +113,8 @@ namespace JalnoNia
             {
                 byte tmp;
                 byte tollerans;
-				int lost_bit = 0;
-				int tempstep = 0;
+				int dayTempStep = 0;
+				int nightTempStep = 0;
 
 				// Times one pass of the handler; it is stopped and released at the end of a
 				// successful pass.
@@ -125,8 +125,8 @@ namespace JalnoNia
                 Boiler_temp = WB.getInData(InBOILERdataID, InBOILERdataPort);
                 Current_temp = WB.getInData(InCURRENT_TEMPdataID, InCURRENT_TEMPdataPort);
                 Day_temp = WB.getInData(InDAY_TEMPdataID, InDAY_TEMPdataPort);
-				lost_bit = WB.getInData(InDAY_TEMP_STEPdataID, InDAY_TEMP_STEPdataPort);
-				switch (lost_bit)
+				dayTempStep = WB.getInData(InDAY_TEMP_STEPdataID, InDAY_TEMP_STEPdataPort);
+				switch (dayTempStep)
 				{
 					case 1:
 						// A step code of 1, 2 or 5 rescales the raw setpoint by step*5.12, e.g.
@@ -142,8 +142,8 @@ namespace JalnoNia
 						break;
 				}
                 Night_temp = WB.getInData(InNIGHT_TEMPdataID, InNIGHT_TEMPdataPort);
-				tempstep = WB.getInData(InNIGHT_TEMP_STEPdataID, InNIGHT_TEMP_STEPdataPort);
-				switch (tempstep)
+				nightTempStep = WB.getInData(InNIGHT_TEMP_STEPdataID, InNIGHT_TEMP_STEPdataPort);
+				switch (nightTempStep)
 				{
 					case 1:
 						// Same scaling as the day setpoint, e.g. raw 30 with step 2 gives

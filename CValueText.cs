@@ -655,7 +655,7 @@ namespace JalnoNia
         /// <summary>
         /// This returns the milliseconds elapsed since Start, not the time remaining.
         /// </summary>
-        public int getMsLeft() { return Environment.TickCount - startTicks; }
+        public int getMsElapsed() { return Environment.TickCount - startTicks; }
 
         #endregion
     }

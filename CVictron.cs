@@ -565,7 +565,7 @@ namespace JalnoNia
             {
                 if (L.Count >= 17)
                 {
-                    UInt32 Bottom;
+                    UInt32 currentUsedRaw;
                     UInt16 word;
                     UInt32 dword = 0;
                     for (int index = 0; index < L.Count - 16; index++)
@@ -583,10 +583,10 @@ namespace JalnoNia
                             word += Convert.ToUInt16(L[index + 8] << 8);
                             DcVolage = Convert.ToDecimal(word) / 100;
 
-                            Bottom = L[index + 9];
-                            Bottom += Convert.ToUInt32(L[index + 10] << 8);
-                            Bottom += Convert.ToUInt32(L[index + 11] << 16);
-                            DcCurrentUsed = Convert.ToDecimal(Bottom) / 100;
+                            currentUsedRaw = L[index + 9];
+                            currentUsedRaw += Convert.ToUInt32(L[index + 10] << 8);
+                            currentUsedRaw += Convert.ToUInt32(L[index + 11] << 16);
+                            DcCurrentUsed = Convert.ToDecimal(currentUsedRaw) / 100;
 
                             dword = L[index + 12];
                             dword += Convert.ToUInt32(L[index + 13] << 8);

@@ -108,23 +108,23 @@ namespace JalnoNia
             // next tick.
             MeanTimePullTimer.Enabled = false;
             // Unknown value types are sampled as 0 and still enter the average.
-            decimal tempInt = 0;
+            decimal sample = 0;
 
                 switch (ValueType)
                 {
                     case E_VictronValues.DC_VOLTAGE:
-                        tempInt = WB.Victron.getDcVolage();
+                        sample = WB.Victron.getDcVolage();
 
                         break;
                     case E_VictronValues.DC_CURRENT_USED:
-                        tempInt = WB.Victron.getDcCurrentUsed();
+                        sample = WB.Victron.getDcCurrentUsed();
 
                         break;
                     case E_VictronValues.DC_CURRENT_FROM_CHARGER:
-                        tempInt = WB.Victron.getDcCurrentFromCharger();
+                        sample = WB.Victron.getDcCurrentFromCharger();
                         break;
                     default:
-                        tempInt = 0;
+                        sample = 0;
                         break;
                 }
 
@@ -134,7 +134,7 @@ namespace JalnoNia
             {
                 // The newest sample is added before trimming, so the queue never holds more than
                 // the limit after this step.
-                ValueQueue.Enqueue(tempInt);
+                ValueQueue.Enqueue(sample);
                 while (ValueQueue.Count > ((decimal)MeanValueOf / (decimal)100)) ValueQueue.Dequeue();
                 // Drawing happens after trimming, so the shown average always covers the current
                 // window.

@@ -16,7 +16,7 @@ namespace JalnoNia
 
         private AMCamera cam_ = null;
         private bool running = false;
-        public bool handleExits = false;
+        public bool handleExists = false;
         public string name;
         public CVideoCE()
         {
@@ -32,7 +32,7 @@ namespace JalnoNia
         {
             // Start() refuses to run until this is set, because the camera renders into
             // this.Handle.
-            handleExits = true;
+            handleExists = true;
         }
 
         private void debugPrintMessage(string str)
@@ -43,7 +43,7 @@ namespace JalnoNia
         {
             // This is also set on click, so a click can start the camera even if HandleCreated was
             // missed.
-            handleExits = true;
+            handleExists = true;
 
             if (running)
             {
@@ -123,7 +123,7 @@ namespace JalnoNia
                 if (running)
                     return;
 
-                if (handleExits == false)
+                if (handleExists == false)
                     return;
 
                 if (cam_ == null)

@@ -277,12 +277,12 @@ namespace JalnoNia
                 }
                 return false;
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
                 // Any failure while starting is reported as a timeout, so subscribers see
                 // E_Timeout instead of an exception.
                 this.OnTimeOut(EventArgs.Empty);
-                this.WB.NotifyAboutError("ERROR -->COM.Start2: ", exception2.Message);
+                this.WB.NotifyAboutError("ERROR -->COM.Start2: ", exception.Message);
                 return false;
             }
         }
@@ -323,10 +323,10 @@ namespace JalnoNia
                 }
                 return true;
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                this.WB.SaveConnectionStatusToFile("StopError : " + exception2.Message);
-                this.WB.NotifyAboutError("COM.Stop: ", exception2.Message);
+                this.WB.SaveConnectionStatusToFile("StopError : " + exception.Message);
+                this.WB.NotifyAboutError("COM.Stop: ", exception.Message);
                 return false;
             }
         }

@@ -117,11 +117,11 @@ namespace JalnoNia
                 // it.
                 Thread.CurrentThread.Priority = ThreadPriority.AboveNormal;
 
-                string tmpdirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-                string tmppath = tmpdirectory + "\\XMLToPDA.xml";
+                string appDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+                string layoutPath = appDirectory + "\\XMLToPDA.xml";
                 // The layout file is required; without it the catch below reports the error and
                 // the rest of start-up is skipped.
-                if (!WB.FileExists(tmppath)) throw new FileNotFoundException(tmppath + " kan inte hittas.");
+                if (!WB.FileExists(layoutPath)) throw new FileNotFoundException(layoutPath + " kan inte hittas.");
                 // GrundForm must be set before the project is created and loaded, since the shown
                 // code later adds controls to it.
                 WB.GrundForm = this;             //Spara undan form1 som grundform
@@ -130,7 +130,7 @@ namespace JalnoNia
                 StopWatch boot = new global::JalnoNia.StopWatch("BootWatch");
                 boot.Reset();
                 boot.Start();
-                WB.P.LoadXML(tmppath);  //Läs in standardfilen XMLToPDA.xml
+                WB.P.LoadXML(layoutPath);  //Läs in standardfilen XMLToPDA.xml
                 boot.Stop();
                 boot.getMS();
                 // Ini is loaded after the layout and before COM.Start, so the link starts with the
@@ -507,10 +507,10 @@ namespace JalnoNia
                 if (WB.COM.Stop())
                 {
                     //Ange var filen XMLToPDA.xml finns. Filen ska finnas i samma katalog som programmet.
-                    string tmpdirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-                    string tmppath = tmpdirectory + "\\XMLToPDA.xml";
-                    if (!WB.FileExists(tmppath)) throw new FileNotFoundException(tmppath + " kan inte hittas.");
-                    WB.P.LoadXML(tmppath);  //Läs in standardfilen XMLToPDA.xml
+                    string appDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+                    string layoutPath = appDirectory + "\\XMLToPDA.xml";
+                    if (!WB.FileExists(layoutPath)) throw new FileNotFoundException(layoutPath + " kan inte hittas.");
+                    WB.P.LoadXML(layoutPath);  //Läs in standardfilen XMLToPDA.xml
                 }
             }
             catch (Exception E)

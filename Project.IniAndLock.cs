@@ -23,14 +23,14 @@ namespace JalnoNia
                 bool bStopSendWhenChargerDisconneced = false;
 
                 //Ange var filen med inställningarna finns. Filen ska finnas i samma katalog som programmet.
-                string tmpdirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-                string tmppath = tmpdirectory + "\\Ini.xml";
+                string appDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+                string iniPath = appDirectory + "\\Ini.xml";
                 // A missing file is created first, so the Load below always has something to read;
                 // CreateNewIniFile fills it from the current WB.COM values.
-                if (!WB.FileExists(tmppath)) CreateNewIniFile();
+                if (!WB.FileExists(iniPath)) CreateNewIniFile();
 
                 XmlDocument doc = new XmlDocument();
-                doc.Load(tmppath);
+                doc.Load(iniPath);
 
                 // Every Settings element is read in order, so a key that appears twice takes its
                 // last value.
@@ -132,12 +132,12 @@ namespace JalnoNia
         //Skapa en ny Inifil med riktigt innehåll om den saknas eller är felaktig.
         public void CreateNewIniFile()
         {
-            string tmpdirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-            string tmppath = tmpdirectory + "\\Ini.xml";
+            string appDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+            string iniPath = appDirectory + "\\Ini.xml";
 
             // The file is deleted and rewritten, never merged, so unknown elements in it are lost.
-            if (WB.FileExists(tmppath)) System.IO.File.Delete(tmppath);
-            XmlTextWriter textWriter = new XmlTextWriter(tmppath, null);
+            if (WB.FileExists(iniPath)) System.IO.File.Delete(iniPath);
+            XmlTextWriter textWriter = new XmlTextWriter(iniPath, null);
             // opens the document
             textWriter.WriteStartDocument();
             // write the settings

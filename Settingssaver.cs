@@ -29,7 +29,7 @@ namespace JalnoNia
 		/// <summary>
 		/// Klassen som sköter tråden
 		/// </summary>
-		private SettingsSaver_ThreadClass SendT;
+		private SettingsSaver_ThreadClass saverThread;
 
 		/// <summary>
 		/// Ser till att tråden avbrottas
@@ -81,7 +81,7 @@ namespace JalnoNia
 			{
 				// Restarting first tells the old worker loop to end and then aborts its thread, so
 				// there is never more than one saver running.
-				if (SendT != null) SendT.Stop();
+				if (saverThread != null) saverThread.Stop();
 				if (m_WorkerThread != null) m_WorkerThread.Abort();
 				m_WorkerThread = new Thread(new ThreadStart(ThreadFunction));
 				m_WorkerThread.Priority = ThreadPriority.Normal;
@@ -98,7 +98,7 @@ namespace JalnoNia
 		{
 			try
 			{
-				if (SendT != null) SendT.Stop();
+				if (saverThread != null) saverThread.Stop();
 				// Gives the loop, which checks the flag every 100 ms, a chance to end on its own
 				// before the abort.
 				Thread.Sleep(100);
@@ -123,8 +123,8 @@ namespace JalnoNia
 			{
                 // The stop events are passed in unset; Run stops only through the running flag or
                 // an abort.
-                SendT = new SettingsSaver_ThreadClass(m_EventStopThread, m_EventThreadStopped);
-                if (SendT != null) SendT.Run();
+                saverThread = new SettingsSaver_ThreadClass(m_EventStopThread, m_EventThreadStopped);
+                if (saverThread != null) saverThread.Run();
 			}
 			catch (Exception ex)
 			{

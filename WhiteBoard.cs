@@ -397,16 +397,16 @@ namespace JalnoNia
         }
 
         /// <summary>
-        /// Turns each "&amp;amp;" into "&amp;&amp;". The flag skips the character after a
+        /// Turns each "&amp;amp;" into "&amp;&amp;". skipNext skips the character after a
         /// replacement so the inserted '&amp;' is not scanned again. Example: "A&amp;amp;B" becomes
         /// "A&amp;&amp;B".
         /// </summary>
         public string StringCompensate_SingelANDToDoubleAND(string s)
         {
-            bool flag = false;
+            bool skipNext = false;
             for (int i = 0; i < s.Length; i++)
             {
-                if (!flag)
+                if (!skipNext)
                 {
                     if (((i + 4 < s.Length) && (((((s[i] == '&') && (s[i + 1] == 'a')) &&
                               (s[i + 2] == 'm')) && (s[i + 3] == 'p')) &&
@@ -414,11 +414,11 @@ namespace JalnoNia
                     {
                         s = s.Remove(i + 1, 4);
                         s = s.Insert(i + 1, "&");
-                        flag = true;
+                        skipNext = true;
                     }
                 }
                 else
-                    flag = false;
+                    skipNext = false;
             }
             return s;
         }
@@ -497,7 +497,7 @@ namespace JalnoNia
 
             public static bool Play(string strFileName)
             {
-                bool flag = false;
+                bool played = false;
                 // Each Play clears the stop flag, so a Stop only cancels a play still in its file
                 // check.
                 stopped = false;
@@ -509,13 +509,13 @@ namespace JalnoNia
                     {
                         SndPlayer.SoundLocation = strFileName;
                         SndPlayer.Play();
-                        flag = true;
+                        played = true;
                     }
                 }
                 catch
                 {
                 }
-                return flag;
+                return played;
             }
 
             public static void Stop()

@@ -1445,7 +1445,7 @@ namespace JalnoNia
 					VideoCE[pos - 1].BringToFront();
 					VideoCE[pos - 1].Show();
 					// The video control is shown as soon as it is added.
-					VideoCE[pos - 1].handleExits = true;
+					VideoCE[pos - 1].handleExists = true;
 					if (c_Background != null) c_Background.SendToBack();
 				}
 			}

@@ -305,7 +305,7 @@ namespace JalnoNia.Tests
                 SetIn(host, 3, 2, 42);
                 host.Invoke(() =>
                 {
-                    ListView list = (ListView)ProgramHost.Field(host.WB.Analys_fonster, "valueList2");
+                    ListView list = (ListView)ProgramHost.Field(host.WB.Analys_fonster, "valueList");
                     Assert.Equal("42", list.Items[2].SubItems[2].Text);   // ID 3, port 2
                 });
 
