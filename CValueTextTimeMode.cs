@@ -1280,6 +1280,18 @@ namespace JalnoNia
         /// state sent, so SetDataToSend fires only when the clock crosses a limit. The state starts
         /// as false, so the first tick inside the night window sends 1.
         /// </summary>
+        /// <summary>
+        /// Whether minute of day value (0..1439) lies in the night from BitValue1 (start) to
+        /// BitValue2 (end): across midnight when the start is not earlier than the end, else the
+        /// span within the same day.
+        /// </summary>
+        public bool IsNight(int value)
+        {
+            return BitValue1 >= BitValue2
+                ? (value >= BitValue1 || value < BitValue2)
+                : (value >= BitValue1 && value < BitValue2);
+        }
+
         private void ModeTimer_Tick(object sender, EventArgs e)
         {
             try
@@ -1290,9 +1302,7 @@ namespace JalnoNia
                 // Minutes since midnight, 0..1439, the same unit as BitValue1 and BitValue2. For
                 // example, 14:35 gives 14*60+35 = 875.
                 value = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
-                bool inNight = BitValue1 >= BitValue2
-                    ? (value >= BitValue1 || value < BitValue2)
-                    : (value >= BitValue1 && value < BitValue2);
+                bool inNight = IsNight(value);
                 if (NightMode == false)
                 {
                     // Night runs from BitValue1 (start) across midnight to BitValue2 (end). With

@@ -991,6 +991,11 @@ namespace JalnoNia
       }
     }
 
+    private long TriggSekunder()
+    {
+      return TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder;
+    }
+
     /// <summary>
     /// Opens the alarm page once when the time passes the trigger (up) or falls to it (down), and
     /// starts the repeat timer if one is configured. Both compare the total time with the trigger
@@ -1004,7 +1009,7 @@ namespace JalnoNia
         {
           if (IncCount)
           {
-            if (TotalTid.TotalSeconds >= TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder)
+            if (TotalTid.TotalSeconds >= TriggSekunder())
             {
               if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
               {
@@ -1032,7 +1037,7 @@ namespace JalnoNia
           }
           if (!IncCount)
           {
-            if (TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder >= (long)TotalTid.TotalSeconds)
+            if (TriggSekunder() >= (long)TotalTid.TotalSeconds)
             {
               if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
               {
@@ -1076,7 +1081,7 @@ namespace JalnoNia
         {
           if (IncCount)
           {
-            if (TotalTid.TotalSeconds >= TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder)
+            if (TotalTid.TotalSeconds >= TriggSekunder())
             {
               if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
               {
@@ -1092,7 +1097,7 @@ namespace JalnoNia
           }
           if (!IncCount)
           {
-            if (TriggvalueTimmar * 3600 + TriggvalueMinuter * 60 + TriggvalueSekunder >= (long)TotalTid.TotalSeconds)
+            if (TriggSekunder() >= (long)TotalTid.TotalSeconds)
             {
               if (Larmsida >= 0 && WB.P.getWindow(Larmsida) != null)
               {

@@ -415,9 +415,7 @@ namespace JalnoNia
                     // Night runs from BitValue1 through midnight up to BitValue2. With 1320 and
                     // 360 (22:00 to 06:00), 23:00 (1380) and 03:00 (180) are night, while 12:00
                     // (720) is day. A start earlier than the end gives the span within the same day.
-                    if (VT.BitValue1 >= VT.BitValue2
-                        ? (nu >= VT.BitValue1) || (nu < VT.BitValue2)
-                        : (nu >= VT.BitValue1) && (nu < VT.BitValue2))
+                    if (VT.IsNight(nu))
                     {
                       VT.NightMode = true;
                       // The mode is sent here during loading: 1 for night, 0 for day.
