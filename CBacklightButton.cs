@@ -222,13 +222,13 @@ namespace JalnoNia
 							rompData.byte1=BacklightPercent;
 
 							romstat=adsXWrite(ref rompData);
-							// The driver is closed only after a write error. On success it stays
-							// open.
+							// The driver opened above is closed after the write, whether or not
+							// it failed.
 							if(romstat!=0)
 							{
 								MessageBox.Show("Backlight Write error "+romstat);
-								adsXCloseDriver();
 							}
+							adsXCloseDriver();
 						}
 						catch{
 							MessageBox.Show("Exception, Backlight Write error, returns " +romstat);

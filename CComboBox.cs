@@ -167,11 +167,13 @@ namespace JalnoNia
                         while (WB.Product_Chosen_A != cCode_In[i])// finds the item in message array that corresponds to selected product
                         {
                             i++;
-                            // When no code matches, i ends at 256 and cProduct_In[256] throws; the
-                            // catch below reports it instead of setting Text.
                             if (i >= 256)
                                 break;
                         }
+                        // When no code matches, i ends at 256: a box whose list lacks the chosen
+                        // code keeps its text and sends nothing.
+                        if (i >= 256)
+                            return;
                         {
                             this.Text = cProduct_In[i];
                         }
@@ -185,6 +187,8 @@ namespace JalnoNia
                             if (i >= 256)
                                 break;
                         }
+                        if (i >= 256)
+                            return;
                         {
                             this.Text = cProduct_In[i];
                         }

@@ -244,8 +244,8 @@ namespace JalnoNia
 
         /// <summary>
         /// The timer is turned off for the length of the tick so that a slow serial write or read
-        /// cannot overlap the next tick. It is turned back on only while running, which lets Stop
-        /// end polling.
+        /// cannot overlap the next tick. It is turned back on only while running, also after a
+        /// failed write or read, which lets Stop end polling.
         /// </summary>
         private void timer1_Tick(object sender, EventArgs e)
         {
@@ -273,6 +273,8 @@ namespace JalnoNia
             }
             catch (Exception ex)
             {
+                if (running)
+                    timer1.Enabled = true;
             }
         }
 
@@ -488,7 +490,7 @@ namespace JalnoNia
             bool dataReceived = false;
             try
             {
-                if (L.Count >= 7)
+                if (L.Count >= 6)
                 {
                     for (int index = 0; index < L.Count - 5; index++)
                     {
@@ -526,9 +528,7 @@ namespace JalnoNia
             {
                 if (L.Count >= 7)
                 {
-                    // Stops 12 short of the end, so a valid frame that ends exactly on the last
-                    // byte of the buffer is not matched.
-                    for (int index = 0; index < L.Count - 12; index++)
+                    for (int index = 0; index < L.Count - 11; index++)
                     {
                         if ((L[index] == 0x0a) && (L[index + 1] == 0xFF) && (L[index + 2] == 0x4c) && (L[index + 11] == Convert.ToByte((256 - Convert.ToByte((L[index] + L[index + 1] + L[index + 2] + L[index + 3] + L[index + 4] + L[index + 5] + L[index + 6] + L[index + 7] + L[index + 8] + L[index + 9] + L[index + 10]) % 256)) & 0xff)))
                         {

@@ -258,18 +258,18 @@ namespace JalnoNia
         }
 
         /// <summary>
-        /// Windows are visited in slot order; the inner loop matches each window only at its own
-        /// LarmPrioritet, so alarming windows come to front in slot order and the last one ends on
-        /// top. P.W.Length is read
+        /// Priorities are visited from 255 down to 0 and windows in slot order within each, so
+        /// alarming windows come to front by LarmPrioritet and the lowest value ends on top.
+        /// P.W.Length is read
         /// before the null check on P, so a null P is caught by the handler, not skipped.
         /// </summary>
         private void CheckForAlamsAndShowAlarmWindow()
         {
             try
             {
-                for (int i = 0; i < this.P.W.Length; i++)
+                for (int j = 0xff; j >= 0; j--)
                 {
-                    for (int j = 0xff; j >= 0; j--)
+                    for (int i = 0; i < this.P.W.Length; i++)
                     {
                         // Windows with LarmID 0 never raise an alarm. A window is compared once
                         // per priority value, so it can fire at most once per pass.

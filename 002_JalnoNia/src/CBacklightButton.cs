@@ -177,10 +177,10 @@ namespace JalnoNia {
                             returnValue = adsXWrite(ref t);
                             if (returnValue != 0) {
                                 MessageBox.Show("Backlight Write error " + returnValue);
-                                // The driver is closed only after a failed write. After a
-                                // successful write it stays open.
-                                returnValue = adsXCloseDriver();
                             }
+                            // The driver opened above is closed after the write, whether or not
+                            // it failed.
+                            returnValue = adsXCloseDriver();
                         }
                         catch {
                             MessageBox.Show("Exception, Backlight Write error, returns " + returnValue);

@@ -154,27 +154,30 @@ namespace JalnoNia
                 {
                     if (ChamberType == ChamberType.TypeA)
                     {
-                        // If the code is absent, i reaches 256 before the check stops it, and
-                        // cProduct_In[256] throws. The catch then reports the error and skips the
-                        // rest of the update.
-                        for (; WB.Product_Chosen_A != cCode_In[i]; ++i)
+                        // If the code is absent, i ends at 256: a list that lacks the chosen
+                        // code keeps its text and sends nothing.
+                        for (; i < 256 && WB.Product_Chosen_A != cCode_In[i]; ++i)
                         {
                             if (i >= 256)
                             {
                                 break;
                             }
                         }
+                        if (i >= 256)
+                            return;
                         this.Text = cProduct_In[i];
                     }
                     else if (ChamberType == ChamberType.TypeB)
                     {
-                        for (; WB.Product_Chosen_B != cCode_In[i]; ++i)
+                        for (; i < 256 && WB.Product_Chosen_B != cCode_In[i]; ++i)
                         {
                             if (i >= 256)
                             {
                                 break;
                             }
                         }
+                        if (i >= 256)
+                            return;
                         this.Text = cProduct_In[i];
                     }
                 }

@@ -431,15 +431,15 @@ namespace JalnoNia
                         //Debug kontroll
                         debug = 5;
 
-                        // In a reversed range, the high bit end maps to ValueMax and the low bit
-                        // end maps to ValueMin.
+                        // In a reversed range, as in the formula below, BitMin maps to ValueMin
+                        // and BitMax to ValueMax.
                         if (getMeanValueToDecimal() >= BitMin)
                         {
-                            cText2.Text = Convert.ToString(ValueMax);
+                            cText2.Text = Convert.ToString(ValueMin);
                         }
                         else if (getMeanValueToDecimal() <= BitMax)
                         {
-                            cText2.Text = Convert.ToString(ValueMin);
+                            cText2.Text = Convert.ToString(ValueMax);
                         }
                         else
                         {

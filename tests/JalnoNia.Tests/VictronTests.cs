@@ -184,6 +184,23 @@ namespace JalnoNia.Tests
         }
 
         [Fact]
+        public void PollingGoesOnAfterATickWhoseWriteFailed()
+        {
+            Inverter inv = Inverter.Ensure();
+            using (ProgramHost host = Start(inv))
+            {
+                Assert.NotNull(inv.WaitLine(l => l.StartsWith("SET state=4 (OFF)"), 5000));
+                System.IO.Ports.SerialPort port = (System.IO.Ports.SerialPort)ProgramHost.Field(host.WB.Victron, "serialPort1");
+                // While the port is closed each tick's write throws.
+                host.Invoke(() => port.Close());
+                System.Threading.Thread.Sleep(500);
+                inv.Reset();
+                host.Invoke(() => port.Open());
+                Assert.NotNull(inv.WaitLine(l => l.StartsWith("SET state=4 (OFF)"), 5000));
+            }
+        }
+
+        [Fact]
         public void DcLabelsShowTheDcFrame()
         {
             Inverter inv = Inverter.Ensure();
@@ -261,6 +278,12 @@ namespace JalnoNia.Tests
                     feed(new byte[] { 0x11, 0x05, 0xFF }.Concat(chk(new byte[] { 0x05, 0xFF, 0x4C, 0x04, 0x00, 0x00 })).ToArray());
                     Assert.Equal(E_LED_status.LED_ON, v.getLed(E_LedType.LED_BULK));
                     Assert.Equal(E_LED_status.LED_OFF, v.getLed(E_LedType.LED_MAINS));
+
+                    // The short (0x04) and long (0x0a, blink mask at 7) LED frames fill the buffer alone.
+                    feed(chk(new byte[] { 0x04, 0xFF, 0x4C, 0x08, 0x00 }));
+                    Assert.Equal(E_LED_status.LED_ON, v.getLed(E_LedType.LED_FLOAT));
+                    feed(chk(new byte[] { 0x0A, 0xFF, 0x4C, 0x10, 0, 0, 0, 0x10, 0, 0, 0 }));
+                    Assert.Equal(E_LED_status.LED_BLINK_FASE, v.getLed(E_LedType.LED_INVERTER));
 
                     // DC frame: voltage 16 bit at 7..8, currents 24 bit at 9..11 and 12..14, in hundredths.
                     byte[] dc = chk(new byte[] { 0x0F, 0x20, 0, 0, 0, 0, 0, 0x52, 0x05, 0xA9, 0x01, 0x00, 0x96, 0x00, 0x00, 0x00 });
