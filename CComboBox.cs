@@ -167,13 +167,11 @@ namespace JalnoNia
                         while (WB.Product_Chosen_A != cCode_In[i])// finds the item in message array that corresponds to selected product
                         {
                             i++;
+                            // When no code matches, i reaches 256: a box whose list lacks the
+                            // chosen code keeps its text and sends nothing.
                             if (i >= 256)
-                                break;
+                                return;
                         }
-                        // When no code matches, i ends at 256: a box whose list lacks the chosen
-                        // code keeps its text and sends nothing.
-                        if (i >= 256)
-                            return;
                         {
                             this.Text = cProduct_In[i];
                         }
@@ -185,10 +183,8 @@ namespace JalnoNia
                         {
                             i++;
                             if (i >= 256)
-                                break;
+                                return;
                         }
-                        if (i >= 256)
-                            return;
                         {
                             this.Text = cProduct_In[i];
                         }

@@ -268,10 +268,11 @@ namespace JalnoNia
                         parseIncomingData();
                     }                   
                 }
-                if (running)
-                    timer1.Enabled = true;
             }
             catch (Exception ex)
+            {
+            }
+            finally
             {
                 if (running)
                     timer1.Enabled = true;

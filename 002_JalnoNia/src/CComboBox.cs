@@ -154,30 +154,26 @@ namespace JalnoNia
                 {
                     if (ChamberType == ChamberType.TypeA)
                     {
-                        // If the code is absent, i ends at 256: a list that lacks the chosen
-                        // code keeps its text and sends nothing.
-                        for (; i < 256 && WB.Product_Chosen_A != cCode_In[i]; ++i)
+                        // If the code is absent, the check at 255 returns before index 256 is
+                        // read: a list that lacks the chosen code keeps its text and sends nothing.
+                        for (; WB.Product_Chosen_A != cCode_In[i]; ++i)
                         {
-                            if (i >= 256)
+                            if (i >= 255)
                             {
-                                break;
+                                return;
                             }
                         }
-                        if (i >= 256)
-                            return;
                         this.Text = cProduct_In[i];
                     }
                     else if (ChamberType == ChamberType.TypeB)
                     {
-                        for (; i < 256 && WB.Product_Chosen_B != cCode_In[i]; ++i)
+                        for (; WB.Product_Chosen_B != cCode_In[i]; ++i)
                         {
-                            if (i >= 256)
+                            if (i >= 255)
                             {
-                                break;
+                                return;
                             }
                         }
-                        if (i >= 256)
-                            return;
                         this.Text = cProduct_In[i];
                     }
                 }
